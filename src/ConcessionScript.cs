@@ -201,7 +201,7 @@ public class ConcessionScript : MonoBehaviour {
                 }
                 redeemQuantity--;
                 Inventory.SetItemRedeemableQuantity(data.ID, redeemQuantity);
-                didAdjustInventoryRedeemQuantity = true;
+                wasRedeemPurchase = true;
             }
             MainControlScript.Save();
         }
@@ -1125,9 +1125,10 @@ public class ConcessionScript : MonoBehaviour {
         destroying = true;
 
         int oldQuantity = Inventory.GetItemQuantity(data.ID);
-        // This decrement is unconditional, so it assumes OnConstructionFinished already added one.
-        // If that never happened, the count is lowered anyway.
-        Inventory.IncrementItemQuantity(data.ID, -1);
+        if (didAdjustInventoryQuantity)
+        {
+            Inventory.IncrementItemQuantity(data.ID, -1);
+        }
 
         // A building paid for with a redeemable item gets that item back, and one taken from
         // storage goes back into storage. These undo the decrements made in Init and
@@ -1214,8 +1215,7 @@ public class ConcessionScript : MonoBehaviour {
 
         int oldQuantity = Inventory.GetItemQuantity(data.ID);
         // The owned count only goes up once construction is finished, not at purchase.
-        // DestroyButton lowers it by one again, on the assumption that this increment already
-        // happened.
+        // DestroyButton lowers it by one again only if this increment happened.
         Inventory.IncrementItemQuantity(data.ID, 1);
 
         didAdjustInventoryQuantity = true;

@@ -7,7 +7,6 @@ using System;
 using P31RestKit;
 using RG_VariableLib;
 using RGPlugins;
-using Plugins = RGPlugins.PluginsManager;
 
 
 public partial class ParkSceneScript : MonoBehaviour
@@ -151,17 +150,18 @@ public partial class ParkSceneScript : MonoBehaviour
 				preventFadeIn = false;
 				CancelEditButton();
 				SetState(ParkSceneStates.Normal);
+				return;
 			}
 
 			bool canAfford = false;
 			if(currencyType != MainControlScript.CurrencyTypes.EventCurrency){
 				canAfford = MainControlScript.Instance.CheckCurrency(cost, currencyType);
-				// A normal item priced at zero that is not redeemed is cancelled; canAfford is
-				// kept, so an in-app item can still go on below.
+				// A normal item priced at zero that is not redeemed is cancelled.
 				if(!free && cost == 0){
 					preventFadeIn = false;
 					CancelEditButton();
 					SetState(ParkSceneStates.Normal);
+					return;
 				}
 			}else {
 				canAfford = MainControlScript.Instance.CheckCurrency(cost, StoreMenuScript.Ref.LastBoughtDecor.data["Event Currency"]);

@@ -8,7 +8,6 @@ using RGPlugins.Utilities;
 
 public partial class ParkSceneScript : MonoBehaviour
 {
-	public enum ParkSceneStates {Normal, Edit, EditPaths, Visit, Camera}
 
 	public void OnTaskCollected(TaskData task)
 	{

@@ -358,6 +358,19 @@ PerfectIndicatorTween.Reset();
 PerfectIndicatorTween.enabled = false;
 }
 
+IEnumerator Start()
+{
+uiEditModeNormal = EditModeButtons.FindRecursive("uiEditModeNormal");
+uiEditModePurchase = EditModeButtons.FindRecursive("uiEditModePurchase");
+PurchaseConfirm = allMenus_AnchorCenter.FindRecursive("PurchaseConfirm").gameObject;
+StartCoroutine(PrecacheMainMenu());
+StartCoroutine(PrecacheToolData());
+SetState(ParkSceneStates.Normal);
+// The park counts as loaded once every other Start (the layout's among them) has run.
+yield return null;
+loadedPark = true;
+}
+
 IEnumerator HackAutoCompleteQuests()
 {
 // Wait until the loading screen is gone and the park has loaded before touching quests.

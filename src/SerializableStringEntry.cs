@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// One key/value pair of a SerializableSortedStrings.
+/// </summary>
+[Serializable]
+public class SerializableStringEntry
+{
+	public string Key;
+	public string Value;
+}

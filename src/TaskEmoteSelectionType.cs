@@ -1,0 +1,6 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+public enum TaskEmoteSelectionType { random, cycle }

@@ -1,0 +1,314 @@
+// Stand-in for the Unity engine (UnityEngine): the static services: Debug (to standard output), PlayerPrefs (a JSON
+// file under persistentDataPath), Application (paths, scene loading, a blank PNG for CaptureScreenshot), Resources
+// (text assets from the Resources folder beside the program, blank placeholders for art), Input (set by the host each
+// frame), Screen, SystemInfo, Random, the inspector attributes and enums, and the empty UnityEngine.UI namespace.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static bool isDebugBuild => false;
+		public static void Log(object message) => Write("", message);
+		public static void Log(object message, Object context) => Write("", message);
+		public static void LogWarning(object message) => Write("[warning] ", message);
+		public static void LogWarning(object message, Object context) => Write("[warning] ", message);
+		public static void LogError(object message) => Write("[error] ", message);
+		public static void LogError(object message, Object context) => Write("[error] ", message);
+		public static void LogException(Exception exception)
+		{
+			var at = exception.StackTrace?.Split('\n')[0].Trim();
+			Write("[error] ", exception.GetType().FullName + ": " + exception.Message + (at == null ? "" : " (" + at + ")"));
+		}
+		public static void LogException(Exception exception, Object context) => LogException(exception);
+		static void Write(string prefix, object message) => Console.WriteLine(prefix + (message ?? "Null"));
+	}
+
+	public static class PlayerPrefs
+	{
+		sealed class Store
+		{
+			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
+			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
+			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
+		}
+		static Store store;
+		static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.json");
+		static Store S => store ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
+
+		public static string GetString(string key) => GetString(key, "");
+		public static string GetString(string key, string defaultValue) => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
+		public static int GetInt(string key) => GetInt(key, 0);
+		public static int GetInt(string key, int defaultValue) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
+		public static float GetFloat(string key) => GetFloat(key, 0);
+		public static float GetFloat(string key, float defaultValue) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
+		public static void SetString(string key, string value) { Remove(key); S.strings[key] = value; Save(); }
+		public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
+		public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; Save(); }
+		public static bool HasKey(string key) => S.strings.ContainsKey(key) || S.ints.ContainsKey(key) || S.floats.ContainsKey(key);
+		public static void DeleteKey(string key) { Remove(key); Save(); }
+		public static void DeleteAll() { store = new Store(); Save(); }
+		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(S));
+		static void Remove(string key) { S.strings.Remove(key); S.ints.Remove(key); S.floats.Remove(key); }
+		internal static void Reset() => store = null;
+	}
+
+	public static class Application
+	{
+		// $GAME_DATA_DIR or ./save, as a full path; the folder is made.
+		public static string persistentDataPath
+		{
+			get
+			{
+				var dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+				var path = Path.GetFullPath(string.IsNullOrEmpty(dir) ? "./save" : dir);
+				Directory.CreateDirectory(path);
+				return path;
+			}
+		}
+		public static bool isPlaying => true;
+		public static bool isEditor => false;
+		public static string loadedLevelName { get; internal set; } = "";
+		public static void Quit() => EngineLoop.quitRequested = true;
+
+		// Runs the builder the host registered with EngineLoop.RegisterScene; LoadLevel first destroys the scene
+		// objects not kept by DontDestroyOnLoad.
+		public static void LoadLevel(string name) => EngineLoop.Load(name, false);
+		public static void LoadLevelAdditive(string name) => EngineLoop.Load(name, true);
+		public static AsyncOperation LoadLevelAsync(string name) => Loaded(EngineLoop.Load(name, false));
+		public static AsyncOperation LoadLevelAdditiveAsync(string name) => Loaded(EngineLoop.Load(name, true));
+		static AsyncOperation Loaded(bool ok) => new AsyncOperation { isDone = true, progress = ok ? 1 : 0 };
+
+		// A white PNG of the screen's size times superSize.
+		public static void CaptureScreenshot(string filename) => CaptureScreenshot(filename, 0);
+		public static void CaptureScreenshot(string filename, int superSize)
+		{
+			var dir = Path.GetDirectoryName(Path.GetFullPath(filename));
+			if (!Directory.Exists(dir)) { Debug.LogWarning("Could not save screenshot " + filename + ": folder " + dir + " does not exist"); return; }
+			int scale = Math.Max(1, superSize), w = Screen.width * scale, h = Screen.height * scale;
+			var pixels = new MemoryStream();
+			using (var z = new ZLibStream(pixels, CompressionLevel.Optimal, true))
+			{
+				var row = new byte[1 + w * 3];
+				Array.Fill(row, (byte)255);
+				row[0] = 0;
+				for (int y = 0; y < h; y++) z.Write(row);
+			}
+			using var f = File.Create(filename);
+			f.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+			var header = new byte[13];
+			BigEndian(header, 0, (uint)w);
+			BigEndian(header, 4, (uint)h);
+			header[8] = 8;
+			header[9] = 2;
+			Chunk(f, "IHDR", header);
+			Chunk(f, "IDAT", pixels.ToArray());
+			Chunk(f, "IEND", new byte[0]);
+		}
+		static void Chunk(Stream s, string type, byte[] data)
+		{
+			var b = new byte[12 + data.Length];
+			BigEndian(b, 0, (uint)data.Length);
+			Encoding.ASCII.GetBytes(type, 0, 4, b, 4);
+			data.CopyTo(b, 8);
+			uint crc = 0xFFFFFFFF;
+			for (int i = 4; i < 8 + data.Length; i++)
+			{
+				crc ^= b[i];
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			BigEndian(b, 8 + data.Length, ~crc);
+			s.Write(b);
+		}
+		static void BigEndian(byte[] b, int at, uint v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
+	}
+
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		// Text from <program folder>/Resources/<path>.json|.txt|.bytes; for anything else a blank asset named after the
+		// path, the same one for each load. A prefab is an asset: Instantiate it to get a scene object.
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			var type = systemTypeInstance;
+			if (type == typeof(TextAsset) || type == typeof(Object))
+			{
+				if (Cached("text:" + path, () => Text(path)) is TextAsset text) return text;
+				if (type == typeof(TextAsset)) return null;
+			}
+			var blankName = path.Substring(path.LastIndexOf('/') + 1);
+			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				var prefab = (GameObject)Cached("prefab:" + path, () => new GameObject(blankName, true));
+				return type == typeof(Object) || type == typeof(GameObject) ? prefab : prefab.GetComponent(type) ?? prefab.AddComponent(type);
+			}
+			return Cached(type.FullName + ":" + path, () => {
+				var o = typeof(Texture).IsAssignableFrom(type) ? new Texture2D(1, 1) : (Object)Activator.CreateInstance(type);
+				o.name = blankName;
+				return o;
+			});
+		}
+		static Object Cached(string key, Func<Object> make)
+		{
+			if (!assets.TryGetValue(key, out var o)) assets[key] = o = make();
+			return o;
+		}
+		static TextAsset Text(string path)
+		{
+			foreach (var ext in new[] { ".json", ".txt", ".bytes" })
+			{
+				var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
+				if (File.Exists(file)) return new TextAsset { name = Path.GetFileName(path), bytes = File.ReadAllBytes(file) };
+			}
+			return null;
+		}
+		internal static void Reset() => assets.Clear();
+	}
+
+	// Set by the host before each EngineLoop.Frame; the one-frame states (key and button down/up) clear after it.
+	public static class Input
+	{
+		static readonly HashSet<string> down = new HashSet<string>(), up = new HashSet<string>(), held = new HashSet<string>();
+		static bool mouseHeld, mouseDown, mouseUp;
+		static Touch[] touchList = new Touch[0];
+
+		public static void SetKeyDown(string name) { down.Add(name); held.Add(name); }
+		public static void SetKeyUp(string name) { up.Add(name); held.Remove(name); }
+		public static void SetMouse(Vector3 screenPosition, bool buttonDown)
+		{
+			mousePosition = screenPosition;
+			if (buttonDown && !mouseHeld) mouseDown = true;
+			if (!buttonDown && mouseHeld) mouseUp = true;
+			mouseHeld = buttonDown;
+		}
+		public static void SetTouches(params Touch[] touches) => touchList = touches;
+
+		public static Vector3 mousePosition { get; private set; }
+		public static bool GetKeyDown(string name) => down.Contains(name);
+		public static bool GetKeyDown(KeyCode key) => GetKeyDown(Name(key));
+		public static bool GetKeyUp(string name) => up.Contains(name);
+		public static bool GetKeyUp(KeyCode key) => GetKeyUp(Name(key));
+		public static bool GetKey(string name) => held.Contains(name);
+		public static bool GetKey(KeyCode key) => GetKey(Name(key));
+		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
+		public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
+		public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
+		public static int touchCount => touchList.Length;
+		public static Touch GetTouch(int index) => touchList[index];
+
+		// Unity's key names: "a", "1", "escape", "space", "up"...
+		static string Name(KeyCode k) => k switch
+		{
+			KeyCode.UpArrow => "up", KeyCode.DownArrow => "down", KeyCode.LeftArrow => "left", KeyCode.RightArrow => "right",
+			_ when k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9 || k >= KeyCode.A && k <= KeyCode.Z => ((char)(int)k).ToString(),
+			_ => k.ToString().ToLowerInvariant()
+		};
+		internal static void EndFrame() { down.Clear(); up.Clear(); mouseDown = mouseUp = false; }
+		internal static void Reset()
+		{
+			EndFrame();
+			held.Clear();
+			mouseHeld = false;
+			mousePosition = Vector3.zero;
+			touchList = new Touch[0];
+		}
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	// The host may set the size.
+	public static class Screen
+	{
+		public static int width { get; set; } = 1024;
+		public static int height { get; set; } = 768;
+	}
+
+	public static class SystemInfo
+	{
+		// The machine's memory in MB.
+		public static int systemMemorySize
+		{
+			get
+			{
+				try
+				{
+					foreach (var line in File.ReadLines("/proc/meminfo"))
+						if (line.StartsWith("MemTotal:")) return (int)(long.Parse(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]) / 1024);
+				}
+				catch (IOException) { }
+				catch (UnauthorizedAccessException) { }
+				return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
+			}
+		}
+	}
+
+	public static class Random
+	{
+		static System.Random rng = new System.Random();
+		static int seedValue;
+		public static int seed { get => seedValue; set { seedValue = value; rng = new System.Random(value); } }
+		public static float value => (float)rng.NextDouble();
+		public static float Range(float min, float max) => min + value * (max - min);
+		public static int Range(int min, int max) => min < max ? rng.Next(min, max) : min;
+		public static Vector2 insideUnitCircle
+		{
+			get { while (true) { var v = new Vector2(value * 2 - 1, value * 2 - 1); if (v.sqrMagnitude <= 1) return v; } }
+		}
+		public static Vector3 insideUnitSphere
+		{
+			get { while (true) { var v = new Vector3(value * 2 - 1, value * 2 - 1, value * 2 - 1); if (v.sqrMagnitude <= 1) return v; } }
+		}
+	}
+
+	public sealed class ExecuteInEditMode : Attribute { }
+	public sealed class SerializeField : Attribute { }
+	public sealed class HideInInspector : Attribute { }
+	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+	public sealed class RangeAttribute : Attribute
+	{
+		public readonly float min, max;
+		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+	}
+	// AddComponent adds the required component first when the object lacks it.
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+	}
+
+	public enum Space { World = 0, Self = 1 }
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+}
+
+// Empty, so that `using UnityEngine.UI;` compiles (the game's UI is NGUI).
+namespace UnityEngine.UI
+{
+	public static class UnityUINamespaceMarker { }
+}

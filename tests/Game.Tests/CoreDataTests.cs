@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class CoreDataTests
+{
+	public CoreDataTests()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "CoreDataTests_" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		EngineLoop.Reset();
+	}
+
+	[Fact]
+	public void SaveStringRoundTripsThePairs()
+	{
+		Client.SetString("Name", "Park");
+		Client.SetInt("Coins", 42);
+		string data = Client.Ref.SaveAndGetData();
+
+		Client copy = new Client();
+		copy.Load("Save_Copy", data);
+
+		Assert.Equal("Park", copy["Name"]);
+		Assert.Equal("42", copy["Coins"]);
+		Assert.Equal(Client.BuildVersion, copy["SaveVersion"]);
+		Assert.Equal(Client.Ref.Items.Count, copy.Items.Count);
+	}
+
+	[Fact]
+	public void LoadAndSaveWithAnEmptyStringKeepsTheSave()
+	{
+		Client.SetString("Name", "Park");
+		string data = Client.Ref.SaveAndGetData();
+		Client.SetString("Name", "Changed");
+
+		Client.Ref.LoadAndSave("Save", "");
+		Assert.Equal("Changed", Client.GetString("Name"));
+
+		Client.Ref.LoadAndSave("Save", data);
+		Assert.Equal("Park", Client.GetString("Name"));
+		Assert.Equal("Park", new SAVE("Save").GetString("Name"));
+	}
+
+	[Fact]
+	public void GetWithDefaultStoresTheDefault()
+	{
+		Assert.False(Client.HasKey("Options_Music"));
+		Assert.True(Client.GetBool("Options_Music", true));
+		Assert.True(Client.HasKey("Options_Music"));
+		Assert.True(Client.GetBool("Options_Music"));
+		Assert.Equal(3, Client.GetInt("Visits", 3));
+		Assert.Equal(3, Client.GetInt("Visits", 7));
+	}
+
+	[Fact]
+	public void AddOverwritesAnExistingKey()
+	{
+		SerializableSortedStrings map = new SerializableSortedStrings("b", "1", "a", "2");
+		map.Add("b", "3");
+		Assert.Equal("3", map["b"]);
+		Assert.Equal(2, map.Items.Count);
+		Assert.Equal("a", map.Items[0].Key);
+		Assert.Null(map["c"]);
+	}
+
+	[Fact]
+	public void MissingGroupIsNull()
+	{
+		Assert.Null(GenericEditor.GetGroup("Group_NoSuchGroup"));
+		Assert.NotNull(GenericEditor.GetGroup("Group_GeneralSettings"));
+	}
+}
