@@ -21,6 +21,7 @@ public static class ParkScene
 		BuildMenus(park, gui);
 		BuildTutorial(park, gui);
 		BuildWorld(park, mainControl);
+		BuildLayout(park, gui);
 	}
 
 	// The game's state and glue, and the camera that looks at the park.
@@ -31,15 +32,21 @@ public static class ParkScene
 		game.AddComponent<Plugins>();
 		BuildAsyncMenu();
 		mainControl.GameInput = game.AddComponent<GameInputClass>();
+		new GameObject("RGMainMenuAdSDK").AddComponent<RGMainMenuAdSDK>();
 
-		GameObject cam = new GameObject("Main Camera");
+		// The tour sets the camera's local position to (464.3, 23.2, 506.9): from there the rig
+		// shows the characters by the cabin.
+		GameObject rig = new GameObject("Camera Rig");
+		rig.transform.position = new Vector3(-473.3f, 0f, -543.1f);
+		GameObject cam = Child(rig, "Main Camera");
 		cam.tag = "MainCamera";
 		cam.transform.position = new Vector3(0f, 40f, -40f);
 		cam.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
 		mainControl.CameraToDrag = cam.AddComponent<Camera>();
 		cam.AddComponent<ScreenshotCapture>();
-		Child(cam, "Screenshot Camera");
+		Child(cam, "Screenshot Camera").AddComponent<TakeSnapShot>();
 		mainControl.maxCamRange = 60f;
+		mainControl.DoNPCzoom = true;
 
 		GameObject dragPlane = new GameObject("CameraDragPlane");
 		dragPlane.AddComponent<BoxCollider>().size = new Vector3(1000f, 0.01f, 1000f);
@@ -81,7 +88,9 @@ public static class ParkScene
 	// The top bar (level, XP, currencies) and the buttons of the Normal, Visit and Camera modes.
 	static void BuildHud(ParkSceneScript park, GameObject gui)
 	{
-		GameObject topBar = Child(gui, "TopBar");
+		// Under the buttons that every mode but Camera keeps, so a picture is taken without it.
+		park.OtherNormalModeButtons = Child(gui, "OtherNormalModeButtons");
+		GameObject topBar = Child(park.OtherNormalModeButtons, "TopBar");
 		park.topBarPanel = topBar.AddComponent<UIPanel>();
 		park.LevelText = Add<UILabel>(topBar, "LevelText");
 		park.XPBar = Add<UIFilledSprite>(topBar, "XPBar");
@@ -110,7 +119,7 @@ public static class ParkScene
 		park.StarterPackAnimButton = Button(bottomLeft, "StarterPackAnimButton").gameObject;
 		park.StarterPackAnimButton.SetActive(false);
 		park.ItemsNotInVisitMode = new GameObject[] { park.btn_Store.gameObject, park.btn_Edit.gameObject, park.btn_inventory.gameObject };
-		park.ItemsNotInCameraMode = new GameObject[] { topBar };
+		park.ItemsNotInCameraMode = new GameObject[0];
 
 		park.VisitModeButtons = Child(gui, "uiVisitMode");
 		park.IconPanelForVisitMode = Child(park.VisitModeButtons, "IconPanelForVisitMode");
@@ -135,6 +144,7 @@ public static class ParkScene
 		tween.enabled = false;
 		slider.transform.localPosition = tween.to;
 		park.AccountInfo = Button(slider, "AccountInfo").gameObject;
+		park.AccountInfo.SetActive(false);
 		park.btn_OfferWall = Button(slider, "Offerwall Button");
 		park.btn_Video = Button(slider, "VideoReward Button");
 		GameObject options = Button(slider, "Options Button").gameObject;
@@ -176,7 +186,6 @@ public static class ParkScene
 	// The menus and notices, centred on the screen.
 	static void BuildMenus(ParkSceneScript park, GameObject gui)
 	{
-		park.OtherNormalModeButtons = Child(gui, "OtherNormalModeButtons");
 		GameObject center = Child(park.OtherNormalModeButtons, "Anchor Center");
 		Child(center, "PurchaseConfirm");
 		park.NoticeMenu = Notice(center, "NoticeMenu");
@@ -196,7 +205,7 @@ public static class ParkScene
 		park.BUgMenu = Menu<BuildingUpgradingMenuScript>(center, "BuildingUpgradingMenu");
 		park.ExpansionMenu = Menu<ExpansionMenuScript>(center, "ExpansionMenu");
 		Menu<InventoryStorageMenu>(center, "InventoryStorageMenu");
-		Menu<TasksMenuScript>(center, "TasksMenu");
+		BuildTaskMenus(center);
 		Menu<CharacterUnlockMenu>(center, "CharacterUnlockMenu");
 		BuildQuestMenus(center);
 		BuildTimerMenus(gui, center);
@@ -204,6 +213,29 @@ public static class ParkScene
 		GameObject loading = Child(gui, "Loading Screen");
 		loading.AddComponent<LoadingScreenScript>();
 		Add<UILabel>(loading, "Label").text = "Loading...";
+	}
+
+	// A character's tasks (a row template, itself the button: name, time, XP) and its running task
+	// (timer, speed-up, complete-now); the bench's spots where characters sit for a task.
+	static void BuildTaskMenus(GameObject center)
+	{
+		TasksMenuScript tasks = Menu<TasksMenuScript>(center, "TasksMenu");
+		tasks.npcCameraSettings = CloseUps();
+		Add<UILabel>(tasks.menuRoot, "TitleText");
+		GameObject row = Add<GpcBtn>(Add<UIGrid>(tasks.menuRoot, "Grid").gameObject, "Task Template").gameObject;
+		foreach (string label in new[] { "Name", "Time", "XP" })
+			Add<UILabel>(row, label);
+
+		TaskInProgressMenu running = Menu<TaskInProgressMenu>(center, "TaskInProgressMenu");
+		Add<UILabel>(running.menuRoot, "TitleText");
+		running.TimerBar = TimerBar(running.menuRoot, "TimerBar");
+		Add<GpcBtn>(running.menuRoot, "ButtonSpeedUp").gameObject.AddComponent<UILabel>().text = "Speed Up";
+		Add<UILabel>(Add<GpcBtn>(running.menuRoot, "ButtonCompleteNow").gameObject, "Cost");
+
+		GameObject bench = Resources.Load<GameObject>("Buildings/deco_bench");
+		if (bench.transform.childCount == 0)
+			for (int i = 0; i < 2; i++)
+				Child(bench, "TaskLocation-Sit").transform.localPosition = new Vector3(i - 0.5f, 0f, -0.8f);
 	}
 
 	// The quest log (a row template: text, Accept, Submit), the quest-completed popup and the dialog.
@@ -281,8 +313,44 @@ public static class ParkScene
 		GameObject cam = Child(gui.transform.parent.gameObject, "Tutorial Camera");
 		cam.AddComponent<Camera>().orthographic = true;
 		cam.AddComponent<UICamera>();
+		BuildTutorialSteps(cam);
 		ParkSceneTutorial tutorial = cam.AddComponent<ParkSceneTutorial>();
-		tutorial.allUi = new GameObject[] { park.topBarPanel.gameObject, park.NormalModeButtons, park.EditModeButtons };
+		tutorial.allUi = new GameObject[] { park.topBarPanel.gameObject, park.NormalModeButtons, park.EditModeButtons, Child(gui, "uiCommon") };
+	}
+
+	// The developer switches (all off, awake before the tutorial reads them) and the tutorial's
+	// steps, each shown after the one before it: its arrow and dimmer, and the button it asks for.
+	// The path steps are tiles on the ground that continue the starting path (x 15-24, z 15 of the
+	// 60 by 60 grid centred on the origin) eastwards; Kitchen7 waits for its recipe. The feature
+	// tours follow the initial sequence.
+	static void BuildTutorialSteps(GameObject tutorial)
+	{
+		new GameObject("CheatsUI").AddComponent<CheatsUI>();
+		string previous = null;
+		int tile = 0;
+		foreach (string step in ("Initial1 Initial2 Initial3 Initial4 Initial5 Initial6 Initial7 Initial8 Initial9 Initial10 Initial11 Initial12 Initial13 Initial14a Initial14 Initial15 Initial16 "
+			+ "Paths1 Paths2 Paths3 Paths4 Paths5 Paths6 Initial17 Initial18 Initial19 Initial20 Initial21 | LandExpansion0 LandExpansion1 LandExpansion2 | Kitchen1 Kitchen2 Kitchen3 Kitchen4 Kitchen5 Kitchen6 Kitchen7 "
+			+ "| MiniGame1 MiniGame2 | DepotRewards1 DepotRewards2 | CharacterLocateMenu1 CharacterLocateMenu2 CharacterLocateMenu3 | QuestIcon1 FTUE_4 | SubmitItem1 SubmitItem2 SubmitItem3").Split(' '))
+		{
+			if (step == "|")
+			{
+				previous = "Tutorial_initialParkComplete";
+				continue;
+			}
+			Tutorial tut = Add<Tutorial>(tutorial, "Tutorial_" + step);
+			tut.prerequisites = previous == null ? new string[0] : new[] { previous };
+			previous = tut.name;
+			Add<UISprite>(tut.gameObject, "Arrow Pointing").spriteName = "arrow";
+			Add<UISprite>(tut.gameObject, "Dimmer").spriteName = "dimmer";
+			if (step.StartsWith("Paths"))
+				tut.transform.position = new Vector3(-3f + 3f * tile++, 0f, -15f);
+			else if (step != "Initial1" && step != "Initial2" && step != "Kitchen7")
+			{
+				GpcBtn button = Add<GpcBtn>(tut.gameObject, "Button");
+				button.gameObject.AddComponent<UILabel>().text = "OK";
+				tut.buttonsToPress.Add(button);
+			}
+		}
 	}
 
 	// What the park shows besides the UI: sounds, effects and the templates the park copies.
@@ -300,6 +368,16 @@ public static class ParkScene
 		park.bounceIconTemplate = new GameObject("BounceIcon").AddComponent<BounceIconScript>();
 		park.splashDooberTemplate = new GameObject("SplashDoober").AddComponent<SplashDooberScript>();
 		park.splashDooberPerfectTemplate = new GameObject("SplashDooberPerfect").AddComponent<SplashDooberScript>();
+	}
+
+	// The camera's close-ups on the characters (by "Display Name"; the first one for any other), in
+	// the character's space: where the camera stands, the point it looks at, the seconds it takes.
+	static NpcCameraSetting[] CloseUps()
+	{
+		return new NpcCameraSetting[] {
+			new NpcCameraSetting { name = "Default", position = new Vector3(0f, 3f, 6f), lookAtPoint = new Vector3(0f, 1.5f, 0f), transitionTime = 0.6f },
+			new NpcCameraSetting { name = "Jase", position = new Vector3(1f, 2.5f, 4.5f), lookAtPoint = new Vector3(0f, 1.2f, 0f), transitionTime = 0.8f },
+		};
 	}
 
 	// The options menu, loaded on top of the park, and the achievements it opens.
@@ -351,5 +429,97 @@ public static class ParkScene
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
 		return go;
+	}
+
+	// The layout and what its buildings use: the placed objects' parent (the grid's middle under the
+	// camera), the hidden templates they copy (grid guide, indicators with the construction timer,
+	// construction effects), the reward doobers, the spending indicator, the path arrows, and the
+	// insides of the building, store and sell menus.
+	static void BuildLayout(ParkSceneScript park, GameObject gui)
+	{
+		LayoutScript layout = new GameObject("Layout").AddComponent<LayoutScript>();
+		layout.ParentOfAllPlaceableObjects = Child(layout.gameObject, "Placeables");
+		layout.ParentOfAllPlaceableObjects.transform.position = new Vector3(-layout.gridWidth / 2f, 0f, -layout.gridHeight / 2f);
+		GameObject prefabs = Child(layout.gameObject, "Prefabs");
+		prefabs.SetActive(false);
+		layout.gridGuidePrefab = Add<UISprite>(prefabs, "Grid Placement Guide").gameObject;
+		layout.gridGuidePrefab.GetComponent<UISprite>().spriteName = "grid";
+		park.prefabBuildingIndicators = Child(prefabs, "Building Indicators");
+		park.prefabBuildingIndicators.AddComponent<Animation>();
+		GameObject ui = Child(park.prefabBuildingIndicators, "ui");
+		Child(ui, "_Collision").AddComponent<BoxCollider>();
+		foreach (string indicator in new[] { "dollar", "joystick", "check", "box timer", "video", "dynamic icon" })
+			Add<UISprite>(ui, indicator).spriteName = indicator;
+		TimerBar(ui, "progress bar");
+		park.constructionPrefabs.Add(Child(prefabs, "Construction Site"));
+		park.constructionPrefabs.Add(Child(prefabs, "Construction Dust"));
+
+		Add<UISprite>(park.splashDooberTemplate.gameObject, "Icon");
+		Add<UILabel>(park.splashDooberTemplate.gameObject, "Amount");
+		GameObject center = park.OtherNormalModeButtons.transform.Find("Anchor Center").gameObject;
+		GameObject purchaseConfirm = center.transform.Find("PurchaseConfirm").gameObject;
+		purchaseConfirm.AddComponent<SpendingIndicator>();
+		Add<UISprite>(purchaseConfirm, "CurrencyIcon");
+		Add<UILabel>(purchaseConfirm, "Amount");
+
+		PathNodesManager paths = new GameObject("PathNodesManager").AddComponent<PathNodesManager>();
+		paths.directionalArrowsRoot = Child(gui, "Path Arrows");
+		paths.directionalArrows = new System.Collections.Generic.List<GameObject>();
+		foreach (string arrow in new[] { "Arrow North", "Arrow East", "Arrow South", "Arrow West" })
+			paths.directionalArrows.Add(Button(paths.directionalArrowsRoot, arrow).gameObject);
+		paths.directionalArrowsRoot.SetActive(false);
+
+		GameObject concession = park.ConcessionMenu.menuRoot;
+		Add<UILabel>(concession, "TitleText");
+		park.ConcessionMenu.TimerBar = TimerBar(concession, "TimerBar");
+		GameObject drops = Child(concession, "DropChances");
+		GameObject drop = Child(Add<UIGrid>(drops, "Grid").gameObject, "Item Drop Template");
+		Add<UISprite>(drop, "Icon");
+		Add<UILabel>(drop, "Chance");
+		Add<UISprite>(drop, "RarityCircle");
+		Add<UILabel>(drops, "Label Chance").text = "Chance:";
+		Add<UILabel>(Child(concession, "Currency"), "Amount");
+		Add<UILabel>(Child(concession, "XP"), "Amount");
+		Add<ObmeliaBtn>(concession, "ButtonSpeedUp").gameObject.AddComponent<UILabel>().text = "Speed Up";
+		Add<UILabel>(Add<ObmeliaBtn>(concession, "ButtonCompleteNow").gameObject, "Cost");
+
+		GameObject upgrading = park.BUgMenu.menuRoot;
+		Add<UILabel>(upgrading, "TitleText");
+		park.BUgMenu.TimerBar = TimerBar(upgrading, "TimerBar");
+		Add<GpcBtn>(upgrading, "ButtonSpeedUp").gameObject.AddComponent<UILabel>().text = "Speed Up";
+		Add<UILabel>(Add<GpcBtn>(upgrading, "ButtonCompleteNow").gameObject, "Cost");
+
+		GameObject miniGame = Menu<LoadMiniGameMenu>(center, "LoadMiniGameMenu").menuRoot;
+		Add<UILabel>(miniGame, "TitleText");
+		GameObject depot = Menu<DepotBuildingMenu>(center, "DepotBuildingMenu").menuRoot;
+		Add<UILabel>(depot, "TitleText").text = "Rewards Depot";
+
+		GameObject store = park.StoreMenu.menuRoot;
+		StoreRow(Child(store, "ItemsTab"), "Store Item Template");
+		GameObject currencyTab = Child(store, "CurrencyTab");
+		Add<UILabel>(currencyTab, "TitleText");
+		StoreRow(currencyTab, "Currency Pack Template");
+
+		Add<UILabel>(park.SellMenu.menuRoot, "MessageText");
+		Add<GpcBtn>(park.SellMenu.menuRoot, "ButtonSell").gameObject.AddComponent<UILabel>().text = "Sell";
+		park.MenuRootsToCheck.AddRange(new[] { store, park.SellMenu.menuRoot, concession, upgrading, miniGame, depot });
+	}
+
+	// A timer bar: the bar filling up and the time left.
+	static TimerBarScript TimerBar(GameObject parent, string name)
+	{
+		TimerBarScript bar = Add<TimerBarScript>(parent, name);
+		Add<UIFilledSprite>(bar.gameObject, "Bar").spriteName = "timer bar";
+		Add<UILabel>(bar.gameObject, "Time");
+		return bar;
+	}
+
+	// A store row template: name, price, and its buy button.
+	static void StoreRow(GameObject parent, string name)
+	{
+		GameObject row = Child(parent, name);
+		Add<UILabel>(row, "Name");
+		Add<UILabel>(row, "Price");
+		Add<GpcBtn>(row, "ButtonBuy").gameObject.AddComponent<UILabel>().text = "Buy";
 	}
 }

@@ -2,6 +2,7 @@
 // loop in real time and feeds it the taps, keys and waits typed on standard input, one a line.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 
@@ -14,6 +15,9 @@ public static class Program
 	public static int Main()
 	{
 		ParkScene.Register();
+		// The game's start: the SDK's ad and push managers, once a run, before the first scene.
+		AdsManager.Initialize();
+		RGPushNotificationManager.Initialize();
 		Application.LoadLevel("Park");
 		Run(0.5f);
 		string line;
@@ -39,20 +43,47 @@ public static class Program
 			case "tap": Tap(rest); break;
 			case "send": Send(rest); break;
 			case "key": Input.SetKeyDown(rest); Frame(); break;
-			case "wait": Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
-			case "show": Console.WriteLine(UIScreen.Dump()); break;
+			case "wait": Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+			case "show": Console.WriteLine(UIScreen.Dump() + World()); break;
 			case "quit": Frame(); EngineLoop.Quit(); return false;
 			default: Console.WriteLine("unknown command: " + words[0]); break;
 		}
 		return true;
 	}
 
+	// A path may end in "#n" for the n-th of the siblings that share its name (from 0).
 	static GameObject Find(string path)
 	{
-		GameObject go = GameObject.Find(path);
+		string[] parts = path.Split('#');
+		GameObject go = GameObject.Find(parts[0]);
+		if (go != null && parts.Length > 1 && go.transform.parent != null)
+		{
+			Transform parent = go.transform.parent;
+			string name = go.name;
+			int index = int.Parse(parts[1]);
+			go = null;
+			for (int i = 0; i < parent.childCount && go == null; i++)
+				if (parent.GetChild(i).name == name && index-- == 0)
+					go = parent.GetChild(i).gameObject;
+		}
 		if (go == null)
 			Console.WriteLine("not found: " + path);
 		return go;
+	}
+
+	// The world's part of the screen: each object a tap can hit there, by path.
+	static string World()
+	{
+		string text = "";
+		foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
+			if (c.enabled && c.GetComponentInParent<UIPanel>() == null)
+			{
+				string path = c.name;
+				for (Transform t = c.transform.parent; t != null; t = t.parent)
+					path = t.name + "/" + path;
+				text += "world: " + path + "\n";
+			}
+		return text;
 	}
 
 	// A tap on a UI object goes through NGUI's camera; a tap on the world through the pointer.
@@ -80,7 +111,9 @@ public static class Program
 		GameObject go = words.Length > 1 ? Find(words[0]) : null;
 		if (go == null)
 			return;
-		if (words.Length > 2)
+		if (words.Length > 2 && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
+			go.SendMessage(words[1], number);
+		else if (words.Length > 2)
 			go.SendMessage(words[1], words[2]);
 		else
 			go.SendMessage(words[1]);

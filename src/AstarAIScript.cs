@@ -1,11 +1,13 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Pathfinding;
 
 /// <summary>
 /// Moves its object straight to a target point at the given speed, easing the speed in and out,
 /// turns it to face the way it goes, and notices when it stops making progress. Nodes are the
-/// points of the park's 3-unit path grid.
+/// walkable points of the park's 3-unit path grid.
 /// </summary>
 public class AstarAIScript : MonoBehaviour
 {
@@ -47,9 +49,38 @@ public class AstarAIScript : MonoBehaviour
 		currentSpeedSmooth = 0f;
 	}
 
+	/// <summary>
+	/// The walkable grid node nearest pos: on the park's ground and under no object but path tiles
+	/// (searched up to five nodes around; pos's own node when none is walkable).
+	/// </summary>
 	public Node GetClosestNode(Vector3 pos)
 	{
-		return new Node(new Vector3(GameUtil.RoundToNearestInterval(pos.x, NodeSpacing), pos.y, GameUtil.RoundToNearestInterval(pos.z, NodeSpacing)));
+		Vector3 snapped = new Vector3(GameUtil.RoundToNearestInterval(pos.x, NodeSpacing), pos.y, GameUtil.RoundToNearestInterval(pos.z, NodeSpacing));
+		Vector3 best = snapped;
+		float bestDistance = float.MaxValue;
+		for (int r = 0; r <= 5 && bestDistance == float.MaxValue; r++)
+		{
+			for (int x = -r; x <= r; x++)
+			{
+				for (int z = -r; z <= r; z++)
+				{
+					Vector3 p = snapped + new Vector3(x, 0f, z) * NodeSpacing;
+					if ((Mathf.Abs(x) == r || Mathf.Abs(z) == r) && (p - pos).sqrMagnitude < bestDistance && IsWalkable(p))
+					{
+						best = p;
+						bestDistance = (p - pos).sqrMagnitude;
+					}
+				}
+			}
+		}
+		return new Node(best);
+	}
+
+	static bool IsWalkable(Vector3 p)
+	{
+		List<Decoration> found = new List<Decoration>();
+		return LayoutScript.Ref.getDecorationsAtPos(p, MainControlScript.Instance.decorations, found)
+			&& found.All(d => d.toolData.type == DecorationInfo.DecorationType.Path);
 	}
 
 	void Update()

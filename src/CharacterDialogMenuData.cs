@@ -6,7 +6,6 @@ using System.Collections.Generic;
 // A dialog being played: its entries, the one shown, and what runs when it ends.
 public class CharacterDialogMenuData
 {
-	public ViewableItem dialog;
 	public List<ViewableItem> dialogEntries;
 	public int entryIdx;
 	public Action onDone;
@@ -15,7 +14,6 @@ public class CharacterDialogMenuData
 
 	public CharacterDialogMenuData(ViewableItem dialog, Action onDone)
 	{
-		this.dialog = dialog;
 		this.onDone = onDone;
 		dialogEntries = GenericEditor.GetGroup("Group_DialogEntries_" + dialog.ID) ?? new List<ViewableItem>();
 	}

@@ -58,11 +58,12 @@ public static class GPC_Class_Extenders
 	}
 
 	/// <summary>
-	/// Runs the action after delay seconds, on a coroutine of the behaviour.
+	/// Runs the action after delay seconds, on a coroutine of the behaviour (of the surrogate while
+	/// the behaviour's object is hidden, as a menu's is once it closes).
 	/// </summary>
 	public static void InvokeGPC(this MonoBehaviour mb, float delay, Action action)
 	{
-		mb.StartCoroutine(InvokeRoutine(delay, action));
+		(mb.gameObject.activeInHierarchy ? mb : GameUtil.surrogateMono).StartCoroutine(InvokeRoutine(delay, action));
 	}
 
 	static IEnumerator InvokeRoutine(float delay, Action action)

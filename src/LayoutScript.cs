@@ -145,6 +145,7 @@ public class LayoutScript : MonoBehaviour
 		}
 		else
 		{
+			Debug.Log(string.Format("Cannot place {0} at {1}, back to {2}", obj.name, obj.transform.localPosition, dec.pos));
 			resetObject(obj, true);
 		}
 	}
@@ -164,7 +165,8 @@ public class LayoutScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Snaps the object to the grid where it now stands and answers whether it fits there.
+	/// Whether the object fits on the grid cells nearest where it now stands; if so it is snapped to
+	/// them.
 	/// </summary>
 	public bool checkObjectMove(Decoration dec)
 	{
@@ -175,8 +177,12 @@ public class LayoutScript : MonoBehaviour
 		p.x = Mathf.Round(p.x - half.z) + half.z;
 		p.z = Mathf.Round(p.z - half.w) + half.w;
 		p.y = 0f;
+		if (!Fits(dec, new Vector2(p.x, p.z), rot, false))
+		{
+			return false;
+		}
 		t.localPosition = p;
-		return Fits(dec, new Vector2(p.x, p.z), rot, false);
+		return true;
 	}
 
 	public void destroyObject(GameObject obj)

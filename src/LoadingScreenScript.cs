@@ -27,5 +27,6 @@ public class LoadingScreenScript : MonoBehaviour
 		timeAtLoadingScreenHidden = Time.realtimeSinceStartup;
 		m = null;
 		gameObject.SetActive(false);
+		AdsManager.ShowInterstitialsAd(AdsManager.GAME_LAUNCH_PLACEMENT, result => { });
 	}
 }

@@ -40,6 +40,8 @@ public class MainControlScript : MonoBehaviour
 	public List<CraftItem> craftItems;
 	public List<Quest> quests;
 	public List<TaskData> taskDatas;
+	bool dragging;
+	Vector3 dragHold;
 
 	void Awake()
 	{
@@ -66,6 +68,7 @@ public class MainControlScript : MonoBehaviour
 
 	void LateUpdate()
 	{
+		MoveCamera();
 		if (saveQueued)
 		{
 			SaveNow();
@@ -216,6 +219,40 @@ public class MainControlScript : MonoBehaviour
 	public void SetCamState(MainControlScript.CamState s)
 	{
 		camState = s;
+	}
+
+	/// <summary>
+	/// In Normal the player moves the camera; NoControl holds it. The pointer held on the ground
+	/// (pressed on no click target, with no object being edited) keeps the ground point it took hold
+	/// of under it; two touches pinch the camera along its view, 10 to maxCamRange from the ground
+	/// point at the centre of the view.
+	/// </summary>
+	void MoveCamera()
+	{
+		Transform cam = CameraToDrag.transform;
+		if (camState == CamState.Normal && Input.touchCount == 2)
+		{
+			Touch a = Input.GetTouch(0), b = Input.GetTouch(1);
+			float range = -cam.position.y / cam.forward.y;
+			float zoomed = Mathf.Clamp(range * Vector2.Distance(a.position - a.deltaPosition, b.position - b.deltaPosition) / Vector2.Distance(a.position, b.position), 10f, maxCamRange);
+			cam.position = cam.position + cam.forward * (range - zoomed);
+		}
+		else if (camState == CamState.Normal && TouchedWorld)
+		{
+			if (!dragging)
+			{
+				dragging = lastClicked == null && !(parkSceneController && parkSceneController.CurrentEditObject);
+				dragHold = fingerTouchPos[0];
+			}
+			else
+			{
+				cam.position = cam.position + new Vector3(dragHold.x - fingerTouchPos[0].x, 0f, dragHold.z - fingerTouchPos[0].z);
+			}
+		}
+		else
+		{
+			dragging = false;
+		}
 	}
 
 	public bool checkOnScreen(Vector3 pos)

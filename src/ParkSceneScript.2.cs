@@ -224,9 +224,9 @@ public partial class ParkSceneScript : MonoBehaviour
 				CancelEditButton();
 				SetState(ParkSceneStates.Normal);
 			
-				if(StoreMenuScript.Ref.LastBoughtDecor != null && StoreMenuScript.Ref.LastBoughtDecor.data){
+				if(cachedLastBought != null && cachedLastBought.data){
 					MainControlScript.parkSceneController.NoticeMenu.SetMessage(
-						currencyType, 3, StoreMenuScript.Ref.LastBoughtDecor.data["Event Currency"]
+						currencyType, 3, cachedLastBought.data["Event Currency"]
 					);
 				}
 				StoreMenuScript.Ref.CurrencyButtonActivate(currencyType);

@@ -366,9 +366,13 @@ PurchaseConfirm = allMenus_AnchorCenter.FindRecursive("PurchaseConfirm").gameObj
 StartCoroutine(PrecacheMainMenu());
 StartCoroutine(PrecacheToolData());
 SetState(ParkSceneStates.Normal);
+QuestManager.SetupParksceneCallbacks();
 // The park counts as loaded once every other Start (the layout's among them) has run.
 yield return null;
 loadedPark = true;
+// One frame more, for the Start of the characters the layout spawned.
+yield return null;
+QuestManager.RefreshQuests();
 }
 
 IEnumerator HackAutoCompleteQuests()

@@ -218,10 +218,17 @@ public partial class ParkSceneTutorial : MonoBehaviour {
                         ConcessionScript.clickable = true;
                         ddCharacter.clickable = true;
                         ddCharacter1.thisClickable = true;
-                        ddCharacter2.thisClickable = true;
+                        if (ddCharacter2)
+                            ddCharacter2.thisClickable = true;
+                        canPopupsOpen = true;
 
                         CraftingMenu.Ref.doNotActivateMenuRootOnOpen = false;
                         QuestCompletedMenu.Ref.doNotActivateMenuRootOnOpen = false;
+                        QuestMenu.Ref.doNotActivateMenuRootOnOpen = false;
+                        // Step 1 took the quest-completed popup off for the tour (not when it
+                        // resumed after step 1), so it is put back once.
+                        QuestManager.OnCompletedCallback -= QuestCompletedMenu.OnQuestCompleted;
+                        QuestManager.OnCompletedCallback += QuestCompletedMenu.OnQuestCompleted;
 
                         // Enable Top Bar;
                         var topBar = allUi.FirstOrDefault(entry => entry.name == "TopBar");

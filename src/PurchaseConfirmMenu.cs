@@ -5,8 +5,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Asks the player to confirm buying a quantity of an item at its price. Confirming charges the
-/// price and puts the items in the inventory; either way the menu closes and then tells the
-/// opener whether anything was bought. Its buttons send ConfirmButton and CloseButton.
+/// price and puts the items in the inventory, too little currency shows the notice and the store;
+/// either way the menu closes and then tells the opener whether anything was bought. Its buttons
+/// send ConfirmButton and CloseButton.
 /// </summary>
 public class PurchaseConfirmMenu : MenuScript
 {
@@ -15,7 +16,6 @@ public class PurchaseConfirmMenu : MenuScript
 	ViewableItem item;
 	Action<bool> onClosed;
 	int quantity;
-	bool addToInventory;
 	int cost;
 	MainControlScript.CurrencyTypes currencyType;
 	
@@ -25,15 +25,13 @@ public class PurchaseConfirmMenu : MenuScript
 	}
 	
 	/// <summary>
-	/// addToInventory: the bought quantity goes into the inventory. The last flag is not used by
-	/// this menu.
+	/// The two flags are not used by this menu.
 	/// </summary>
-	public void OpenMenu(SerializableSortedStrings itemData, Action<bool> OnClosed, int Quantity, bool AddToInventory, bool b)
+	public void OpenMenu(SerializableSortedStrings itemData, Action<bool> OnClosed, int Quantity, bool a, bool b)
 	{
 		item = GenericEditor.GetItem(itemData["ID"]);
 		onClosed = OnClosed;
 		quantity = Quantity;
-		addToInventory = AddToInventory;
 		cost = item.GetItemCost(quantity);
 		currencyType = item.GetCurrencyType();
 		
@@ -50,13 +48,12 @@ public class PurchaseConfirmMenu : MenuScript
 		bool didBuy = MainControlScript.Instance.AdjustCurrency(-cost, currencyType, false);
 		if (didBuy)
 		{
-			if (addToInventory)
-				Inventory.IncrementItemQuantity(item.ID, quantity);
+			Inventory.IncrementItemQuantity(item.ID, quantity);
 			MainControlScript.Save();
 		}
 		Close(didBuy);
 		
-		if (!didBuy && MainControlScript.parkSceneController)
+		if (!didBuy)
 		{
 			MainControlScript.parkSceneController.NoticeMenu.SetMessage(currencyType, 3f, null);
 			MainControlScript.parkSceneController.StoreMenu.CloseAllOtherMenusAndOpenCurrencyTab(currencyType);

@@ -29,6 +29,7 @@ public class QuestMenu : MenuScript
 		shown = QuestManager.GetQuests(QuestState.available | QuestState.accepted);
 		ShowRows();
 		base.OpenMenu();
+		AdsManager.ShowInterstitialsAd(AdsManager.QUEST_BUTTON_PLACEMENT, result => { });
 	}
 
 	public void ViewQuest(Quest q)

@@ -117,6 +117,8 @@ public class RG_AsyncMenu : MonoBehaviour
 		yield return null;
 		IsInReload = true;
 		DestroyImmediate(FindObjectOfType<ClientScript>().gameObject);
+		// The park never removes its back-key handler; the reloaded park adds its own.
+		GameInputClass.OnGetEscapeKeyUp = null;
 		Application.LoadLevel("Park");
 		IsInReload = false;
 		while (!ParkSceneScript.m.loadedPark)

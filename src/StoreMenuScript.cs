@@ -51,6 +51,7 @@ public class StoreMenuScript : MenuScript
 		}
 		uiItemTemplate.SetActive(false);
 		base.OpenMenu();
+		AdsManager.ShowInterstitialsAd(AdsManager.GENERAL_STORE_PLACEMENT, result => { });
 	}
 
 	StoreItemData GetStoreItemData(ViewableItem item)
@@ -93,6 +94,7 @@ public class StoreMenuScript : MenuScript
 		}
 		uiPackTemplate.SetActive(false);
 		base.OpenMenu();
+		AdsManager.ShowInterstitialsAd(t == MainControlScript.CurrencyTypes.HardCurrency ? AdsManager.COIN_STORE_PLACEMENT : AdsManager.BUCKS_STORE_PLACEMENT, result => { });
 	}
 
 	public void CloseAllOtherMenusAndOpenCurrencyTab(MainControlScript.CurrencyTypes t)

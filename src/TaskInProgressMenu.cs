@@ -16,6 +16,11 @@ public class TaskInProgressMenu : MenuScript
 	{
 		Ref = this;
 		TitleText = OBMELIA_NGUI_Extender.label(transform.FindRecursive("TitleText"));
+		// TimerSpeedUpMenu moves task.finishTime earlier itself.
+		transform.FindRecursive("ButtonSpeedUp").GetComponent<GpcBtn>().OnClickCallback = b =>
+			TimerSpeedUpMenu.Ref.OpenMenu(task.finishTime, minutes => MainControlScript.Save());
+		transform.FindRecursive("ButtonCompleteNow").GetComponent<GpcBtn>().OnClickCallback = b =>
+			TimerSpeedUpMenu.Ref.OpenMenuDynamicPrices(task.finishTime, minutes => MainControlScript.Save());
 	}
 
 	void Update()
@@ -29,23 +34,7 @@ public class TaskInProgressMenu : MenuScript
 		task = t;
 		TitleText.text = task.data["Display Name"];
 		TimerBar.SetupTimer(task.finishTime, task.data["Minutes to Complete"].Float() * 60f);
-		TimerSpeedUpMenu.Ref.SetupCompleteNowButton(transform.FindRecursive("ButtonCompleteNow"), task.finishTime, MainControlScript.CurrencyTypes.HardCurrency);
+		TimerSpeedUpMenu.Ref.SetupCompleteNowButton(transform.FindRecursive("ButtonCompleteNow"), task.finishTime);
 		OpenMenu();
-	}
-
-	public void SpeedUpButton()
-	{
-		TimerSpeedUpMenu.Ref.OpenMenu(task.finishTime, OnSpeedUp);
-	}
-
-	public void CompleteNowButton()
-	{
-		TimerSpeedUpMenu.Ref.OpenMenuDynamicPrices(task.finishTime, OnSpeedUp, null, MainControlScript.CurrencyTypes.HardCurrency);
-	}
-
-	// TimerSpeedUpMenu has already moved task.finishTime earlier.
-	void OnSpeedUp(float minutes)
-	{
-		MainControlScript.Save();
 	}
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -15,6 +16,8 @@ public class TasksMenuScript : MenuScript
 	Transform itemTemplate;
 	List<Transform> items = new List<Transform>();
 	internal ddCharacter character;
+	// The camera's close-up of each character, matched on its "Display Name"; the first is the fallback.
+	public NpcCameraSetting[] npcCameraSettings;
 
 	void Awake()
 	{
@@ -43,8 +46,30 @@ public class TasksMenuScript : MenuScript
 	{
 		character = ch;
 		TitleText.text = ch.data["Display Name"];
+		MainControlScript.parkSceneController.DoCameraZoomInOnCharacter(ch, npcCameraSettings, null);
 		OpenMenu();
 		RefreshItems();
+	}
+
+	public override void CloseButton()
+	{
+		bool wasOpen = isOpen;
+		base.CloseButton();
+		if (wasOpen)
+		{
+			StartCoroutine(ZoomOut(character));
+		}
+	}
+
+	// Out of the close-up, once the camera has finished zooming in.
+	IEnumerator ZoomOut(ddCharacter ch)
+	{
+		ParkSceneScript park = MainControlScript.parkSceneController;
+		while (park.zoomingCamera)
+		{
+			yield return null;
+		}
+		park.DoCameraZoomOutFromCharacter(ch, npcCameraSettings, null);
 	}
 
 	public void RefreshItems()

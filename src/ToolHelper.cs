@@ -47,7 +47,7 @@ public static class ToolHelper
 	{
 		string rarity = data["Rarity"];
 		t.SetActive(!string.IsNullOrEmpty(rarity));
-		t.GetComponent<UISprite>().spriteName = "rarity-" + rarity;
+		t.SetIcon("rarity-" + rarity, false);
 	}
 
 	public static int GetItemCost(this ViewableItem item, int quantity = 1)

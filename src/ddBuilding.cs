@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// The character side of a building: its characters spawn at characterHomePivot.
@@ -9,23 +8,27 @@ public class ddBuilding : MonoBehaviour
 	public Transform characterHomePivot;
 
 	/// <summary>
-	/// Spawns the character, owned from now on unless its data says "Locked" (then it waits for
-	/// CharacterUnlockMenu.UnlockCharacter), and the owned characters whose "Home Character" it is.
+	/// Spawns the building's character and those whose "Home Character" it is. A character is
+	/// owned from then on unless its data says "Locked" (then CharacterUnlockMenu.UnlockCharacter
+	/// owns it); one living with another shows up only once owned.
 	/// </summary>
 	public ddCharacter SpawnCharacter(ViewableItem ch)
 	{
+		ddCharacter character = Spawn(ch);
+		foreach (ViewableItem guest in GenericEditor.GetGroup("Group_Characters"))
+		{
+			if (guest["Home Character"] == ch.ID && (!guest["Locked"].Bool() || Inventory.GetItemQuantity(guest.ID) > 0))
+				Spawn(guest);
+		}
+		return character;
+	}
+
+	ddCharacter Spawn(ViewableItem ch)
+	{
 		if (!ch["Locked"].Bool() && Inventory.GetItemQuantity(ch.ID) <= 0)
 			Inventory.SetItemQuantity(ch.ID, 1);
-
 		ddCharacter character = ddCharacter.SpawnCharacter(ch.ID, characterHomePivot.position, characterHomePivot.rotation);
 		character.myBuilding = this;
-
-		List<ViewableItem> group = GenericEditor.GetGroup("Group_Characters");
-		foreach (ViewableItem guest in group)
-		{
-			if (guest["Home Character"] == ch.ID && Inventory.GetItemQuantity(guest.ID) > 0)
-				ddCharacter.SpawnCharacter(guest.ID, characterHomePivot.position, Quaternion.identity).myBuilding = this;
-		}
 		return character;
 	}
 }

@@ -36,6 +36,8 @@ public class ddCharacter : MonoBehaviour
 	{
 		ViewableItem item = GenericEditor.GetItem(id);
 		GameObject go = new GameObject(item["Display Name"]);
+		// Not an obstacle: the close-up hides what stands in front of the camera on the obstacle and default layers.
+		go.layer = LayerMask.NameToLayer("Characters");
 		go.transform.position = pos;
 		go.transform.rotation = rot;
 
@@ -60,6 +62,8 @@ public class ddCharacter : MonoBehaviour
 		box.size = new Vector3(1f, 2f, 1f);
 		ch.secondaryCollider = box;
 		ch.ccs = go.AddComponent<ClickControllerScript>();
+		// A tap on a character standing before a building is the character's.
+		ch.ccs.priority = 2f;
 		go.AddComponent<AstarAIScript>();
 		ch.npcWalkScript = go.AddComponent<ParkWalkerScript>();
 		ch.npcWalkScript.walkSpeed = item["Walk Speed"].Float();

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -70,5 +72,32 @@ public class CoreDataTests
 	{
 		Assert.Null(GenericEditor.GetGroup("Group_NoSuchGroup"));
 		Assert.NotNull(GenericEditor.GetGroup("Group_GeneralSettings"));
+	}
+
+	[Fact]
+	public void GiveRewardsGrantsTheItemsRewardsAndListsThem()
+	{
+		MainControlScript main = new GameObject("Main").AddComponent<MainControlScript>();
+		ViewableItem quest = GenericEditor.GetItem("quest_welcome");
+		ViewableItem drop = GenericEditor.GetGroup("Group_Rewards_quest_welcome")[0];
+		int xp = main.PlayerXP;
+		int soft = main.GetCurrency(MainControlScript.CurrencyTypes.SoftCurrency);
+
+		List<SerializableSortedStrings> rows = Rewards.GiveRewards(quest);
+
+		Assert.Equal(xp + quest["XP Reward"].Int(), main.PlayerXP);
+		Assert.Equal(soft + quest["Soft Currency Reward"].Int(), main.GetCurrency(MainControlScript.CurrencyTypes.SoftCurrency));
+		Assert.Equal(drop["Amount"].Int(), Inventory.GetItemQuantity(drop["Item"]));
+		Assert.Equal(new[] { "XP", "SoftCurrency", "Item" }, rows.Select(row => row["metricType"]));
+		Assert.Equal(quest["Soft Currency Reward"], rows[1]["Amount"]);
+		Assert.Equal("icon-bucks", rows[1]["Icon"]);
+		Assert.Equal(GenericEditor.GetItem(drop["Item"])["Display Name"], rows[2]["Display Name"]);
+
+		// With a suffix only the suffixed fields count, and no drops are rolled.
+		ViewableItem building = GenericEditor.GetItem("bld_icecream");
+		xp = main.PlayerXP;
+		rows = Rewards.GiveRewards(building, false, false, " On Construction Complete");
+		Assert.Equal(xp + building["XP Reward On Construction Complete"].Int(), main.PlayerXP);
+		Assert.Equal(new[] { "XP", "SoftCurrency" }, rows.Select(row => row["metricType"]));
 	}
 }

@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J01, J02, J13, J21: the park scene built by the example's builders and run through the loop.
+public class CoreGameTests
+{
+	public CoreGameTests()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "CoreGameTests_" + Guid.NewGuid().ToString("N")));
+		LoadPark();
+	}
+
+	// Builds the park scene (its objects wake); the frames that follow start them.
+	static void LoadPark(bool tourDone = false)
+	{
+		EngineLoop.Reset();
+		if (tourDone)
+			Client.SetBool("Tutorial_initialParkComplete", true);
+		// Handlers of the scenes destroyed by Reset are not left behind.
+		GameInputClass.OnGetEscapeKeyUp = null;
+		LevelUpMenuScript.queuedLevels.Clear();
+		ParkScene.Register();
+		Application.LoadLevel("Park");
+	}
+
+	static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+			EngineLoop.Frame(0.1f);
+	}
+
+	static MainControlScript Main { get { return MainControlScript.Instance; } }
+	static ParkSceneScript Park { get { return MainControlScript.parkSceneController; } }
+
+	[Fact]
+	public void NewGameStartsWithTheSettingsValuesOnTheHud()
+	{
+		ViewableItem settings = ToolHelper.generalSettings;
+		Assert.Equal(new[] { settings["Starting Level"], settings["Starting XP"], settings["Starting Soft Currency"], settings["Starting Hard Currency"] },
+			new[] { Main.PlayerLevel, Main.PlayerXP, Main.PlayerSoftCurrency, Main.PlayerHardCurrency }.Select(value => value.ToString()));
+		Frames(5);
+		Assert.True(Park.loadedPark);
+		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);
+		Assert.Equal(Main.PlayerLevel.ToString(), Park.LevelText.text);
+		Assert.Equal(Main.PlayerXP + "/" + MainControlScript.XPForNextLevel(Main.PlayerLevel), Park.XPAmount.text);
+		Assert.Equal(Main.PlayerSoftCurrency.ToString(), Park.SoftCurrencyText.text);
+		Assert.Equal(Main.PlayerHardCurrency.ToString(), Park.HardCurrencyText.text);
+	}
+
+	[Fact]
+	public void ProgressIsTheSameAfterARestart()
+	{
+		Frames(5);
+		Main.AdjustSoftCurrency(25);
+		Main.AdjustHardCurrency(-5);
+		Main.AdjustXP(MainControlScript.XPForNextLevel(Main.PlayerLevel));
+		int level = Main.PlayerLevel, xp = Main.PlayerXP, soft = Main.PlayerSoftCurrency, hard = Main.PlayerHardCurrency;
+		MainControlScript.Save();
+		Frames(1);
+
+		LoadPark();
+		Frames(5);
+		Assert.Equal(new[] { level, xp, soft, hard }, new[] { Main.PlayerLevel, Main.PlayerXP, Main.PlayerSoftCurrency, Main.PlayerHardCurrency });
+		Assert.Equal(soft.ToString(), Park.SoftCurrencyText.text);
+		Assert.Equal(level.ToString(), Park.LevelText.text);
+	}
+
+	[Fact]
+	public void XPPastTheThresholdsRaisesTheLevelOncePerLevel()
+	{
+		Frames(5);
+		int levelUps = 0;
+		Action listener = () => levelUps++;
+		MainControlScript.OnPlayerLevelUp += listener;
+		int start = Main.PlayerLevel;
+		Main.AdjustXP(MainControlScript.XPForNextLevel(start + 1) - Main.PlayerXP);
+		MainControlScript.OnPlayerLevelUp -= listener;
+
+		Assert.Equal(start + 2, Main.PlayerLevel);
+		Assert.Equal(2, levelUps);
+		Assert.Equal((start + 2).ToString(), Park.LevelText.text);
+		Frames(1);
+		Assert.Equal("Level " + (start + 1), GameObject.Find("LevelUpMenu").GetComponent<LevelUpMenuScript>().levelLabel.text);
+		Assert.Equal(new[] { start + 2 }, LevelUpMenuScript.queuedLevels);
+	}
+
+	[Fact]
+	public void TheLevelTablesLastLevelIsTheMaximum()
+	{
+		Frames(5);
+		Main.AdjustXP(1000000);
+		Assert.Equal(GenericEditor.GetGroup("Group_Levels").Max(item => item["Level"].Int()), Main.PlayerLevel);
+		Assert.Equal(0, MainControlScript.XPForNextLevel(Main.PlayerLevel));
+		Assert.Equal("Max Level", Park.XPAmount.text);
+	}
+
+	[Fact]
+	public void SpendingMoreThanTheBalanceIsRefused()
+	{
+		Frames(5);
+		int soft = Main.PlayerSoftCurrency;
+		Assert.False(Main.AdjustCurrency(-(soft + 1), MainControlScript.CurrencyTypes.SoftCurrency, false));
+		Assert.Equal(soft, Main.PlayerSoftCurrency);
+		Assert.False(Main.CheckCurrency(soft + 1, MainControlScript.CurrencyTypes.SoftCurrency));
+		Assert.True(Main.AdjustCurrency(-soft, MainControlScript.CurrencyTypes.SoftCurrency, false));
+		Assert.Equal("0", Park.SoftCurrencyText.text);
+		Assert.False(Main.AdjustCurrency(-1, "event_currency", false));
+		Assert.Equal(0, Main.GetCurrency("event_currency"));
+	}
+
+	[Fact]
+	public void BackKeyInEditModeGoesBackToNormal()
+	{
+		// The guided tour of a new game holds the back key until it is done.
+		LoadPark(true);
+		Frames(5);
+		Park.EditButton();
+		Assert.Equal(ParkSceneScript.ParkSceneStates.Edit, Park.parkState);
+		Input.SetKeyDown("escape");
+		Frames(2);
+		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);
+	}
+}

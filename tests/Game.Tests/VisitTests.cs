@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// J14: visiting a city from the friends menu, and the collection rules of FriendManager and
+// FriendCollectionManager.
+public class VisitTests
+{
+	public VisitTests()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "VisitTests_" + Guid.NewGuid().ToString("N")));
+		StartGame();
+	}
+
+	static void StartGame()
+	{
+		EngineLoop.Reset();
+		GameInputClass.OnGetEscapeKeyUp = null;
+		// Past the guided tour, which holds the buildings' taps back.
+		Client.SetBool("Tutorial_initialParkComplete", true);
+		ParkScene.Register();
+		Application.LoadLevel("Park");
+		Frames(5);
+	}
+
+	static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+			EngineLoop.Frame(0.1f);
+	}
+
+	static ParkSceneScript Park { get { return MainControlScript.parkSceneController; } }
+
+	static void Visit(string city)
+	{
+		Park.OpenFriendsMenu();
+		Program.Execute("tap RG_AsyncMenu/Window/SelectMapScreen/Cities/" + city);
+		Frames(5);
+	}
+
+	[Theory]
+	[InlineData("friend_ana")]
+	[InlineData("Willie")]
+	public void VisitCollectsUpToTheLimitAndBringsTheRewardHome(string city)
+	{
+		int soft = MainControlScript.Instance.PlayerSoftCurrency;
+		Visit(city);
+		Assert.Equal(ParkSceneScript.ParkSceneStates.Visit, Park.parkState);
+		Assert.Equal("0/3", Park.CollectionAmount.text);
+		for (int i = 1; i <= 3; i++)
+		{
+			Program.Execute("tap Layout/Placeables/bld_icecream_" + i);
+			Frames(1);
+		}
+		Assert.False(Park.CollectionAmountText.activeSelf);
+		Assert.StartsWith("00h:00m:5", Park.CollectionTime.text);
+		Program.Execute("tap Layout/Placeables/a32107b5-e194-4f5a-8935-1ada7e3a4647_1");
+		Assert.Equal(30, FriendCollectionManager.AmountToReward);
+
+		Park.SendMessage("VisitOwnScene");
+		Frames(5);
+		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);
+		Assert.Equal(soft + 30, MainControlScript.Instance.PlayerSoftCurrency);
+
+		StartGame();
+		Assert.Equal(soft + 30, MainControlScript.Instance.PlayerSoftCurrency);
+		Visit(city);
+		Assert.True(Park.CollectionTimeText.activeSelf);
+		Assert.False(Plugins.currentFriendManager.CanCollect());
+	}
+
+	[Fact]
+	public void LimitAndWaitHoldAcrossManagersAndReloads()
+	{
+		FriendManager manager = FriendCollectionManager.GetFriendManager("friend_x");
+		manager.Collect();
+		manager.Collect();
+		FriendCollectionManager.GiveRewards();
+		StartGame();
+		manager = FriendCollectionManager.GetFriendManager("friend_x");
+		Assert.Equal(2, manager.AmountCollected());
+
+		manager.Collect();
+		Assert.False(manager.CanCollect());
+		FriendCollectionManager.GiveRewards();
+		Assert.Equal(0, Client.GetInt("FriendManager_friend_x_CollectAmount"));
+		Assert.False(new FriendManager("friend_x").CanCollect());
+		StartGame();
+		Assert.False(FriendCollectionManager.GetFriendManager("friend_x").CanCollect());
+
+		Plugins.m.friends_city_reward_interval = 0.001f;
+		manager = FriendCollectionManager.GetFriendManager("friend_y");
+		manager.Collect();
+		manager.Collect();
+		manager.Collect();
+		FriendCollectionManager.GiveRewards();
+		Thread.Sleep(100);
+		Assert.True(new FriendManager("friend_y").CanCollect());
+	}
+
+	[Fact]
+	public void ASecondGiveRewardsGrantsNothing()
+	{
+		int soft = MainControlScript.Instance.PlayerSoftCurrency;
+		FriendCollectionManager.GetFriendManager("friend_x");
+		FriendCollectionManager.AmountToReward = 10;
+		FriendCollectionManager.GiveRewards();
+		FriendCollectionManager.GiveRewards();
+		Assert.Equal(soft + 10, MainControlScript.Instance.PlayerSoftCurrency);
+	}
+
+	[Fact]
+	public void TimeLabelCountsHoursPastADay()
+	{
+		Assert.Equal("26h:05m:03s", FriendCollectionManager.GetFormattedTime(new TimeSpan(1, 2, 5, 3)));
+		Assert.Equal("00h:00m:59s", FriendCollectionManager.GetFormattedTime(TimeSpan.FromSeconds(59.9)));
+	}
+}
