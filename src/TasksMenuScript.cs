@@ -28,7 +28,8 @@ public class TasksMenuScript : MenuScript
 
 	/// <summary>
 	/// The task's level is reached, its character is owned (and free, if asked), and its
-	/// "Destination" decoration, if it names one, is in the park.
+	/// "Destination" decoration, if it names one, is in the park. The last two arguments are not
+	/// used: the data has no temporary tasks.
 	/// </summary>
 	public static bool CanPlayerDoTask(ViewableItem task, bool characterMustBeFree, object p3, List<ViewableItem> tempTasks)
 	{

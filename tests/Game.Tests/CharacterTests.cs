@@ -60,13 +60,11 @@ public class CharacterTests
 		Frames(1);
 	}
 
-	static string diag;
 	static void Tap(GameObject go)
 	{
 		Vector3 screen = Camera.main.WorldToScreenPoint(go.collider.bounds.center);
 		Input.SetMouse(screen, true);
 		Frames(1);
-		diag = "pressed=" + (Main.lastClicked ? Main.lastClicked.name : "none") + " ";
 		Input.SetMouse(screen, false);
 		Frames(1);
 	}
@@ -120,6 +118,9 @@ public class CharacterTests
 	[Fact]
 	public void TaskFromTheMenuFinishesAtItsTimeAndItsCollectRewardsAndAdvancesCompleteTask()
 	{
+		// Jase alone, so no one walks between him and the tap.
+		foreach (ddCharacter other in Characters.Where(c => c != Jase))
+			other.Destroy();
 		Quest quest = new Quest("char_jase", "rq_jase_tasks");
 		Main.quests.Add(quest);
 		QuestManager.AcceptQuest(quest);
@@ -140,7 +141,7 @@ public class CharacterTests
 		Assert.True(FramesUntil(() => Park.parkState == ParkSceneScript.ParkSceneStates.Normal));
 		int xp = Main.PlayerXP, soft = Main.GetCurrency(MainControlScript.CurrencyTypes.SoftCurrency);
 		Tap(Jase.gameObject);
-		Assert.True(Main.taskDatas.Count == 0, "DIAG " + diag + Park.parkState + " " + ddCharacter.clickable + " " + Jase.thisClickable + " " + Jase.transform.position + " parent=" + Jase.transform.parent + " open=" + string.Join(",", UnityEngine.Object.FindObjectsOfType<MenuScript>().Where(m => m.isOpen).Select(m => m.name)) + " input=" + Main.GameInput.enabled + " ws=" + Jase.npcWalkScript.state + " loops=" + UnityEngine.Object.FindObjectsOfType<CharacterTask_WalkSomewhereThenTaskLoop>().Length + " cam=" + Camera.main.transform.position + " mv=" + Jase.npcWalkScript.AstarScript.movementEnabled);
+		Assert.Empty(Main.taskDatas);
 		Assert.Equal(xp + 10, Main.PlayerXP);
 		Assert.Equal(soft + 15, Main.GetCurrency(MainControlScript.CurrencyTypes.SoftCurrency));
 		Assert.Equal(1, quest.GetAmount(quest.objectives[0]));
@@ -222,5 +223,23 @@ public class CharacterTests
 		Park.OnTaskCollected(task);
 		Assert.Equal(xp + 12, Main.PlayerXP);
 		Assert.Equal("task-jase-bench|3", PlayerPrefs.GetString("SpecialRewardTask"));
+	}
+
+	[Fact]
+	public void LockedCharacterIsOwnedOnceUnlockedAndThenLivesAtItsHome()
+	{
+		ViewableItem johnLuke = GenericEditor.GetItem("char_johnluke");
+		Assert.DoesNotContain(Characters, c => c.data == johnLuke);
+		ddCharacter spawned = ddCharacter.SpawnCharacter(johnLuke.ID, Jase.myBuilding.characterHomePivot.position, Quaternion.identity);
+		Frames(1);
+		Assert.False(spawned.unlocked);
+		CharacterUnlockMenu.UnlockCharacter(johnLuke);
+		Assert.True(spawned.unlocked);
+
+		MainControlScript.Save();
+		Frames(1);
+		LoadPark();
+		Frames(5);
+		Assert.Same(Jase.myBuilding, Char(johnLuke.ID).myBuilding);
 	}
 }
