@@ -6,6 +6,7 @@ using RGPlugins;
 using RGPlugins.PushNotification;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J15 ads, J16 push rewards, J17 the starter pack: the park built by the example's builders.
 public class AdsTests : IDisposable
@@ -17,8 +18,7 @@ public class AdsTests : IDisposable
 
 	public AdsTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "AdsTests_" + Guid.NewGuid().ToString("N")));
-		EngineLoop.Reset();
+		NewGame();
 		levelUpListeners = MainControlScript.OnPlayerLevelUp;
 		Console.SetOut(output);
 	}
@@ -33,25 +33,6 @@ public class AdsTests : IDisposable
 		AdsManager.Initialize();
 		MainControlScript.OnPlayerLevelUp = levelUpListeners;
 	}
-
-	static void StartPark()
-	{
-		GameInputClass.OnGetEscapeKeyUp = null;
-		LevelUpMenuScript.queuedLevels.Clear();
-		// Past the guided tour, which locks the UI and holds the camera.
-		Client.SetBool("Tutorial_initialParkComplete", true);
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-		Frames(3, 0.1f);
-	}
-
-	static void Frames(int count, float seconds)
-	{
-		for (int i = 0; i < count; i++)
-			EngineLoop.Frame(seconds);
-	}
-
-	static MainControlScript Main { get { return MainControlScript.Instance; } }
 
 	// The remote variables are the stand-in's settings; a test changes one through them.
 	static JsonNode Variables
@@ -68,12 +49,12 @@ public class AdsTests : IDisposable
 	public void VideoRewardAndOfferwallGrantTheirCurrencyAndSave()
 	{
 		AdsManager.Initialize();
-		StartPark();
+		Load(true, 3);
 		int soft = Main.PlayerSoftCurrency, hard = Main.PlayerHardCurrency;
 
 		UnityEngine.Object.FindObjectOfType<RGMainMenuAdSDK>().ShowVideoReward();
-		MainControlScript.parkSceneController.ShowOfferWall();
-		Frames(1, 0.1f);
+		Park.ShowOfferWall();
+		Frames(1);
 		Assert.Equal(soft + 2, SavedInt("PlayerSoftCurrency"));
 		Assert.Equal(hard + 3, SavedInt("PlayerHardCurrency"));
 		Assert.Contains("[toast] Congratulations !!\nYou get 2 Bucks as Reward", output.ToString());
@@ -89,7 +70,7 @@ public class AdsTests : IDisposable
 	public void LevelUpPastTheAdsLevelShowsTheAdAndGrantsItsReward()
 	{
 		AdsManager.Initialize();
-		StartPark();
+		Load(true, 3);
 		AdsManager.levelToShowAds = Main.PlayerLevel;
 		int soft = Main.PlayerSoftCurrency;
 		Main.AdjustXP(MainControlScript.XPForNextLevel(Main.PlayerLevel));
@@ -100,7 +81,7 @@ public class AdsTests : IDisposable
 	[Fact]
 	public void InterstitialsNeedMemoryTheApiLevelSwitchAndThePlayerLevel()
 	{
-		StartPark();
+		Load(true, 3);
 		Assert.Equal(SystemInfo.systemMemorySize > 1200, AdsManager.IsDeviceCapableToShowAds());
 		PluginsManager.isTestDeviceOn = true;
 		Assert.True(AdsManager.IsDeviceCapableToShowAds());
@@ -150,7 +131,7 @@ public class AdsTests : IDisposable
 	[Fact]
 	public void BadRewardStringsGrantNothingAndUnknownCurrenciesThrow()
 	{
-		StartPark();
+		Load(true, 3);
 		int soft = Main.PlayerSoftCurrency, hard = Main.PlayerHardCurrency;
 		RGAdMediationResult video = new RGAdMediationResult(true, AdsManager.MAIN_MENU_VIDEO_REWARD, RGAdSDK.None, RGAdType.VideoReward, "SoftCurrency", 7);
 		foreach (string reward in new[] { "softcurrency,lots", "hardcurrency" })
@@ -172,7 +153,7 @@ public class AdsTests : IDisposable
 	{
 		RGPushNotificationManager.Initialize();
 		Assert.True(RGPushNotificationManager.IsLocalNotiEnabled);
-		StartPark();
+		Load(true, 3);
 		int soft = Main.PlayerSoftCurrency, xp = Main.PlayerXP;
 		Frames(5, 0.5f);
 		Assert.Equal(soft + 5, SavedInt("PlayerSoftCurrency"));
@@ -181,18 +162,18 @@ public class AdsTests : IDisposable
 		Assert.Contains("Developer data is null or Empty", output.ToString());
 
 		RGPushNotificationManager.Initialize();
-		Frames(1, 0.1f);
+		Frames(1);
 		Assert.Equal(soft + 5, Main.PlayerSoftCurrency);
 	}
 
 	[Fact]
 	public void PushItemsWithoutANameOrOfAnUnknownKindGrantNothing()
 	{
-		StartPark();
+		Load(true, 3);
 		int soft = Main.PlayerSoftCurrency;
 		RGPushNotificationManager.OnRewardNotificationOpened(new PushNotificationData(
 			"{\"REWARD\":[{\"item\":\"\",\"type\":\"softcurrency\",\"qty\":\"4\"},{\"item\":\"gems\",\"type\":\"\",\"qty\":\"1\"}]}"));
-		Frames(1, 0.1f);
+		Frames(1);
 		Assert.Equal(soft, Main.PlayerSoftCurrency);
 		Assert.DoesNotContain("[toast]", output.ToString());
 	}
@@ -200,24 +181,23 @@ public class AdsTests : IDisposable
 	[Fact]
 	public void StarterPackShowsAtItsLevelAndOnlyAnApprovedPurchaseGrantsIt()
 	{
-		StartPark();
-		ParkSceneScript park = MainControlScript.parkSceneController;
-		Assert.False(park.StarterPackAnimButton.activeSelf);
+		Load(true, 3);
+		Assert.False(Park.StarterPackAnimButton.activeSelf);
 		Main.AdjustXP(MainControlScript.XPForNextLevel(PluginsManager.GetVariableValue<int>("starter_pack_anim_unlock_level") - 1) - Main.PlayerXP);
-		Assert.True(park.StarterPackAnimButton.activeSelf);
+		Assert.True(Park.StarterPackAnimButton.activeSelf);
 		int hard = Main.PlayerHardCurrency;
 
-		park.SendMessage("OpenStarterPack");
+		Park.SendMessage("OpenStarterPack");
 		Assert.Equal(hard, Main.PlayerHardCurrency);
 		Assert.Equal(0, Inventory.GetItemQuantity(Plugins.m.JohnLukeId));
-		Assert.StartsWith("Purchase failed", park.NoticeMenu.label.text);
+		Assert.StartsWith("Purchase failed", Park.NoticeMenu.label.text);
 
 		IAPManager.ApproveNextPurchaseForTest("com.seldetro.duckdynasty.starterpack01a");
-		park.SendMessage("OpenStarterPack");
-		Frames(1, 0.1f);
+		Park.SendMessage("OpenStarterPack");
+		Frames(1);
 		Assert.Equal(hard + 50, SavedInt("PlayerHardCurrency"));
 		Assert.Equal(1, Inventory.GetItemQuantity(Plugins.m.JohnLukeId));
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<ddCharacter>(), entry => entry.data.ID == Plugins.m.JohnLukeId);
-		Assert.False(park.StarterPackAnimButton.activeSelf);
+		Assert.False(Park.StarterPackAnimButton.activeSelf);
 	}
 }

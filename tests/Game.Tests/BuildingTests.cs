@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J03 buying and placing, J04 construction, J05 collecting, J06 building menus, J08 edit mode,
 // J09 paths mode, in the park scene of the start on a new game.
@@ -10,40 +10,12 @@ public class BuildingTests
 {
 	public BuildingTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "BuildingTests_" + Guid.NewGuid().ToString("N")));
-		EngineLoop.Reset();
-		// Past the guided tour, which keeps the buildings from being tapped.
-		Client.SetBool("Tutorial_initialParkComplete", true);
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-		Frames(5);
+		NewGame();
+		// Past the guided tour, which keeps the buildings from being tapped; frames of 0.05 s.
+		Load(true, 5, 0.05f);
 	}
 
-	static MainControlScript Main => MainControlScript.Instance;
-	static ParkSceneScript Park => MainControlScript.parkSceneController;
 	static int Soft => Main.GetCurrency(MainControlScript.CurrencyTypes.SoftCurrency);
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++)
-			EngineLoop.Frame(0.05f);
-	}
-
-	static void TapUi(Transform root, string name)
-	{
-		UICamera.Tap(root.FindRecursive(name).gameObject);
-		Frames(2);
-	}
-
-	// A tap on a world object through the pointer, as the start does it.
-	static void Tap(GameObject go)
-	{
-		Vector3 screen = Camera.main.WorldToScreenPoint(go.collider.bounds.center);
-		Input.SetMouse(screen, true);
-		Frames(1);
-		Input.SetMouse(screen, false);
-		Frames(1);
-	}
 
 	// The store's Buy button of the item; the object being placed, if any.
 	static GameObject Buy(string id)

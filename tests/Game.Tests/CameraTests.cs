@@ -1,35 +1,18 @@
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J18 camera (screenshot) mode, J19 the close-up on a character: the park built by the example's builders.
 public class CameraTests
 {
-	readonly string dir = Path.Combine(Path.GetTempPath(), "CameraTests_" + Guid.NewGuid().ToString("N"));
+	readonly string dir = NewGame();
 
 	public CameraTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-		EngineLoop.Reset();
-		GameInputClass.OnGetEscapeKeyUp = null;
-		LevelUpMenuScript.queuedLevels.Clear();
-		// Past the guided tour, which locks the UI and holds the camera.
-		Client.SetBool("Tutorial_initialParkComplete", true);
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-		Frames(3, 0.1f);
+		Load(true, 3);
 	}
-
-	static void Frames(int count, float seconds)
-	{
-		for (int i = 0; i < count; i++)
-			EngineLoop.Frame(seconds);
-	}
-
-	static MainControlScript Main { get { return MainControlScript.Instance; } }
-	static ParkSceneScript Park { get { return MainControlScript.parkSceneController; } }
 
 	[Fact]
 	public void CameraModeHidesTheHudRaisesTheLimitsTakesAPictureAndRestores()
@@ -44,7 +27,7 @@ public class CameraTests
 
 		Park.SendMessage("TakePicture");
 		Assert.False(Park.CameraModeButtons.activeSelf);
-		Frames(2, 0.1f);
+		Frames(2);
 		Assert.True(Park.CameraModeButtons.activeSelf);
 		string picture = Directory.GetFiles(dir, "Snapshot_*.png").Single();
 		Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(picture).Take(4));
@@ -68,7 +51,7 @@ public class CameraTests
 	{
 		Input.SetTouches(new Touch { position = new Vector2(500 - to / 2, 400), deltaPosition = new Vector2((from - to) / 2, 0) },
 			new Touch { position = new Vector2(500 + to / 2, 400), deltaPosition = new Vector2((to - from) / 2, 0) });
-		Frames(1, 0.1f);
+		Frames(1);
 		Input.SetTouches();
 	}
 
@@ -113,17 +96,17 @@ public class CameraTests
 		Tasks.OpenMenu(jase);
 		Assert.Equal(ParkSceneScript.ParkSceneStates.CharacterCloseUp, Park.parkState);
 		Assert.Equal(MainControlScript.CamState.NoControl, Main.camState);
-		Frames(4, 0.1f);
+		Frames(4);
 		Assert.NotEqual(start, cam.position);
 		Assert.True(Shown(willie));
-		Frames(5, 0.1f);
+		Frames(5);
 		Assert.Equal(new Vector3(1f, 2.5f, 4.5f).magnitude, Vector3.Distance(cam.position, jase.transform.position), 3);
 		Assert.Equal(0f, Park.topBarPanel.alpha);
 		Assert.True(Shown(jase));
 		Assert.False(Shown(willie));
 
 		Tasks.CloseButton();
-		Frames(10, 0.1f);
+		Frames(10);
 		Assert.Equal(start, cam.position);
 		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);
 		Assert.Equal(MainControlScript.CamState.Normal, Main.camState);
@@ -138,7 +121,7 @@ public class CameraTests
 		int finished = 0, refused = 0;
 		Park.DoCameraZoomInOnCharacter(willie, Tasks.npcCameraSettings, () => finished++);
 		Park.DoCameraZoomInOnCharacter(willie, Tasks.npcCameraSettings, () => refused++);
-		Frames(8, 0.1f);
+		Frames(8);
 		Assert.Equal(new[] { 1, 0 }, new[] { finished, refused });
 		Assert.Equal(new Vector3(0f, 3f, 6f).magnitude, Vector3.Distance(cam.position, willie.transform.position), 3);
 	}

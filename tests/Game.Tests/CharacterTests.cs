@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J10 characters and their task behaviours, J11 tasks started, finished and collected, in the
 // park scene of the start on a new game (Jase's Cabin with Jase, Willie and Phil; a bench).
@@ -10,30 +10,10 @@ public class CharacterTests
 {
 	public CharacterTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "CharacterTests_" + Guid.NewGuid().ToString("N")));
-		LoadPark();
-		// Past the three seconds after the loading screen in which task walks are skipped.
-		Frames(35);
-	}
-
-	static void LoadPark()
-	{
-		EngineLoop.Reset();
-		GameInputClass.OnGetEscapeKeyUp = null;
-		LevelUpMenuScript.queuedLevels.Clear();
-		// Past the guided tour, which holds the characters still.
-		Client.SetBool("Tutorial_initialParkComplete", true);
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-	}
-
-	static MainControlScript Main => MainControlScript.Instance;
-	static ParkSceneScript Park => MainControlScript.parkSceneController;
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++)
-			EngineLoop.Frame(0.1f);
+		NewGame();
+		// Past the guided tour, which holds the characters still, and past the three seconds after
+		// the loading screen in which task walks are skipped.
+		Load(true, 35);
 	}
 
 	static bool FramesUntil(Func<bool> done)
@@ -57,15 +37,6 @@ public class CharacterTests
 	static void Finish(TaskData task)
 	{
 		task.finishTime.time = InternetChecker.dateTimeNow.AddSeconds(-1);
-		Frames(1);
-	}
-
-	static void Tap(GameObject go)
-	{
-		Vector3 screen = Camera.main.WorldToScreenPoint(go.collider.bounds.center);
-		Input.SetMouse(screen, true);
-		Frames(1);
-		Input.SetMouse(screen, false);
 		Frames(1);
 	}
 
@@ -152,8 +123,7 @@ public class CharacterTests
 	{
 		TaskData task = StartTask(Jase, "task-jase-atv");
 		Frames(1);
-		LoadPark();
-		Frames(5);
+		Restart(true, 5);
 		TaskData loaded = Main.taskDatas.Single();
 		Assert.Equal(task.uniqueId, loaded.uniqueId);
 		Assert.Same(Jase, loaded.ddChar);
@@ -238,8 +208,7 @@ public class CharacterTests
 
 		MainControlScript.Save();
 		Frames(1);
-		LoadPark();
-		Frames(5);
+		Restart(true, 5);
 		Assert.Same(Jase.myBuilding, Char(johnLuke.ID).myBuilding);
 	}
 }

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,9 +7,7 @@ public class CoreDataTests
 {
 	public CoreDataTests()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "CoreDataTests_" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-		EngineLoop.Reset();
+		TestPark.NewGame();
 	}
 
 	[Fact]

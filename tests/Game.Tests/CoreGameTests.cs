@@ -1,39 +1,18 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J01, J02, J13, J21: the park scene built by the example's builders and run through the loop.
 public class CoreGameTests
 {
+	// The park's objects wake; the frames that follow start them.
 	public CoreGameTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "CoreGameTests_" + Guid.NewGuid().ToString("N")));
-		LoadPark();
+		NewGame();
+		Load();
 	}
-
-	// Builds the park scene (its objects wake); the frames that follow start them.
-	static void LoadPark(bool tourDone = false)
-	{
-		EngineLoop.Reset();
-		if (tourDone)
-			Client.SetBool("Tutorial_initialParkComplete", true);
-		// Handlers of the scenes destroyed by Reset are not left behind.
-		GameInputClass.OnGetEscapeKeyUp = null;
-		LevelUpMenuScript.queuedLevels.Clear();
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-	}
-
-	static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-			EngineLoop.Frame(0.1f);
-	}
-
-	static MainControlScript Main { get { return MainControlScript.Instance; } }
-	static ParkSceneScript Park { get { return MainControlScript.parkSceneController; } }
 
 	[Fact]
 	public void NewGameStartsWithTheSettingsValuesOnTheHud()
@@ -61,8 +40,7 @@ public class CoreGameTests
 		MainControlScript.Save();
 		Frames(1);
 
-		LoadPark();
-		Frames(5);
+		Restart(frames: 5);
 		Assert.Equal(new[] { level, xp, soft, hard }, new[] { Main.PlayerLevel, Main.PlayerXP, Main.PlayerSoftCurrency, Main.PlayerHardCurrency });
 		Assert.Equal(soft.ToString(), Park.SoftCurrencyText.text);
 		Assert.Equal(level.ToString(), Park.LevelText.text);
@@ -115,8 +93,7 @@ public class CoreGameTests
 	public void BackKeyInEditModeGoesBackToNormal()
 	{
 		// The guided tour of a new game holds the back key until it is done.
-		LoadPark(true);
-		Frames(5);
+		Restart(true, 5);
 		Park.EditButton();
 		Assert.Equal(ParkSceneScript.ParkSceneStates.Edit, Park.parkState);
 		Input.SetKeyDown("escape");

@@ -1,9 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J12: quests offered by the characters, accepted, advanced by the game's events and completed.
 public class QuestTests
@@ -14,29 +14,12 @@ public class QuestTests
 
 	public QuestTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "QuestTests_" + Guid.NewGuid().ToString("N")));
-		EngineLoop.Reset();
-		// The quests are taken past the guided tour, which holds the quest menus back; a tour left
-		// unfinished by an earlier test leaves the completed popup unhooked.
-		Client.SetBool("Tutorial_initialParkComplete", true);
-		QuestManager.OnCompletedCallback -= QuestCompletedMenu.OnQuestCompleted;
-		QuestManager.OnCompletedCallback += QuestCompletedMenu.OnQuestCompleted;
-		GameInputClass.OnGetEscapeKeyUp = null;
-		LevelUpMenuScript.queuedLevels.Clear();
+		NewGame();
 		// The recurring pool is not due while a test runs, unless the test makes it so.
 		QuestManager.nextTimeToUpdateRecurringQuestPool = DateTime.Now.AddHours(1);
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-		Frames(4);
+		// The quests are taken past the guided tour, which holds the quest menus back.
+		Load(true, 4);
 	}
-
-	static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-			EngineLoop.Frame(0.1f);
-	}
-
-	static MainControlScript Main { get { return MainControlScript.Instance; } }
 
 	static Quest Find(string questID)
 	{
@@ -79,7 +62,7 @@ public class QuestTests
 	static void CollectTask(string characterID)
 	{
 		ViewableItem task = GenericEditor.GetGroup("Group_Tasks").First(entry => entry["Character"] == characterID);
-		MainControlScript.parkSceneController.OnTaskCollected(new TaskData(task, characterID));
+		Park.OnTaskCollected(new TaskData(task, characterID));
 	}
 
 	[Fact]

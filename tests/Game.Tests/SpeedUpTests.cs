@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J07 speed-ups (items, video, complete now) and J23 crafting, in the park scene of the start.
 public class SpeedUpTests
@@ -13,47 +13,20 @@ public class SpeedUpTests
 
 	public SpeedUpTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "SpeedUpTests_" + Guid.NewGuid().ToString("N")));
-		EngineLoop.Reset();
-		// Past the guided tour, which holds popups back.
-		Client.SetBool("Tutorial_initialParkComplete", true);
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-		Frames(5);
-	}
-
-	static MainControlScript Main => MainControlScript.Instance;
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++)
-			EngineLoop.Frame(0.05f);
+		NewGame();
+		// Past the guided tour, which holds popups back; frames of 0.05 s.
+		Load(true, 5, 0.05f);
 	}
 
 	static DateTimeWrapper In(double minutes) => new DateTimeWrapper(InternetChecker.dateTimeNow.AddMinutes(minutes));
-
-	static void TapUi(Transform root, string name)
-	{
-		UICamera.Tap(root.FindRecursive(name).gameObject);
-		Frames(2);
-	}
-
-	static void Tap(GameObject go)
-	{
-		Vector3 screen = Camera.main.WorldToScreenPoint(go.collider.bounds.center);
-		Input.SetMouse(screen, true);
-		Frames(1);
-		Input.SetMouse(screen, false);
-		Frames(1);
-	}
 
 	// A building bought in the store and placed: under construction.
 	static GameObject Place(string id)
 	{
 		StoreMenuScript.Ref.OpenMenu();
 		TapUi(StoreMenuScript.Ref.transform.FindRecursive(id), "ButtonBuy");
-		GameObject building = MainControlScript.parkSceneController.CurrentEditObject;
-		MainControlScript.parkSceneController.EditButton();
+		GameObject building = Park.CurrentEditObject;
+		Park.EditButton();
 		Frames(1);
 		return building;
 	}
@@ -73,7 +46,7 @@ public class SpeedUpTests
 		GameObject stand = Place("bld_icecream");
 		Tap(stand);
 		Frames(2);
-		BuildingUpgradingMenuScript menu = MainControlScript.parkSceneController.BUgMenu;
+		BuildingUpgradingMenuScript menu = Park.BUgMenu;
 		Assert.True(menu.isOpen);
 		Assert.Equal("1", menu.transform.FindRecursive("Cost").GetComponent<UILabel>().text);
 
@@ -182,7 +155,7 @@ public class SpeedUpTests
 
 		Assert.Equal(before, timer.time);
 		Assert.Contains("NoticeMenu/Label: Not enough Coins", UIScreen.Dump());
-		Assert.True(MainControlScript.parkSceneController.StoreMenu.isOpen);
+		Assert.True(Park.StoreMenu.isOpen);
 	}
 
 	[Fact]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J22: the guided tour of a new game, its lock-down and the feature tours.
 public class TutorialTests : IDisposable
@@ -11,34 +12,12 @@ public class TutorialTests : IDisposable
 
 	public TutorialTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "TutorialTests_" + Guid.NewGuid().ToString("N")));
+		NewGame();
 	}
 
-	// Step 1 takes the quest-completed popup's static handler off for the tour: one is put back.
 	public void Dispose()
 	{
 		Tutorial.skipTutorials = false;
-		QuestManager.OnCompletedCallback -= QuestCompletedMenu.OnQuestCompleted;
-		QuestManager.OnCompletedCallback += QuestCompletedMenu.OnQuestCompleted;
-	}
-
-	// tourDone: a save whose tour was finished before.
-	static void LoadPark(bool tourDone = false)
-	{
-		EngineLoop.Reset();
-		if (tourDone)
-			Client.SetBool("Tutorial_initialParkComplete", true);
-		GameInputClass.OnGetEscapeKeyUp = null;
-		LevelUpMenuScript.queuedLevels.Clear();
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-		Frames(5);
-	}
-
-	static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-			EngineLoop.Frame(0.1f);
 	}
 
 	static void Tap(string path)
@@ -46,8 +25,6 @@ public class TutorialTests : IDisposable
 		Program.Execute("tap " + path);
 		Frames(2);
 	}
-
-	static MainControlScript Main { get { return MainControlScript.Instance; } }
 
 	static bool Shown(string step)
 	{
@@ -66,7 +43,7 @@ public class TutorialTests : IDisposable
 	[Fact]
 	public void NewGameTourRunsStepByStepThenRestoresTheParkAndIsNotRepeated()
 	{
-		LoadPark();
+		Restart(frames: 5);
 		Assert.Equal(MainControlScript.CamState.NoControl, Main.camState);
 		Assert.False(ConcessionScript.clickable);
 		Assert.True(Shown("Initial1"));
@@ -102,11 +79,11 @@ public class TutorialTests : IDisposable
 
 		Assert.Equal(MainControlScript.CamState.Normal, Main.camState);
 		Assert.True(ConcessionScript.clickable);
-		Assert.True(MainControlScript.parkSceneController.btn_Store.gameObject.activeSelf);
+		Assert.True(Park.btn_Store.gameObject.activeSelf);
 		Assert.True(PopupOpens());
 		Assert.True(Client.GetBool("Tutorial_initialParkComplete"));
 
-		LoadPark();
+		Restart(frames: 5);
 		Assert.Equal(MainControlScript.CamState.Normal, Main.camState);
 		Assert.Null(ParkSceneTutorial.Ref.transform.Find("Tutorial_Paths1"));
 		Assert.False(Shown("Initial1"));
@@ -115,7 +92,7 @@ public class TutorialTests : IDisposable
 	[Fact]
 	public void PopupsAreRefusedDuringTheLockDown()
 	{
-		LoadPark();
+		Restart(frames: 5);
 		Assert.False(PopupOpens());
 	}
 
@@ -123,7 +100,7 @@ public class TutorialTests : IDisposable
 	public void SkipFlagMarksTheTourDoneAndStartsNoStep()
 	{
 		Tutorial.skipTutorials = true;
-		LoadPark();
+		Restart(frames: 5);
 		Assert.Equal(MainControlScript.CamState.Normal, Main.camState);
 		Assert.True(Client.GetBool("Tutorial_initialParkComplete"));
 		Assert.DoesNotContain(ParkSceneTutorial.Ref.GetComponentsInChildren<Tutorial>(true), tut => tut.gameObject.activeSelf);
@@ -132,7 +109,7 @@ public class TutorialTests : IDisposable
 	[Fact]
 	public void AfterTheTourAFeatureTourWaitsForItsConditionAndEachStepForTheOneBefore()
 	{
-		LoadPark(true);
+		Restart(true, 5);
 		Assert.True(ConcessionScript.clickable);
 		Assert.True(PopupOpens());
 		Assert.False(Shown("Kitchen1"));
@@ -150,7 +127,7 @@ public class TutorialTests : IDisposable
 	[Fact]
 	public void LevelsTwoAndThreeLogTheirFtueMetrics()
 	{
-		LoadPark(true);
+		Restart(true, 5);
 		StringWriter log = new StringWriter();
 		TextWriter stdout = Console.Out;
 		Console.SetOut(log);

@@ -1,37 +1,19 @@
 using System;
-using System.IO;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestPark;
 
 // J14: visiting a city from the friends menu, and the collection rules of FriendManager and
 // FriendCollectionManager.
 public class VisitTests
 {
+	// Past the guided tour, which holds the buildings' taps back.
 	public VisitTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "VisitTests_" + Guid.NewGuid().ToString("N")));
-		StartGame();
+		NewGame();
+		Load(true, 5);
 	}
-
-	static void StartGame()
-	{
-		EngineLoop.Reset();
-		GameInputClass.OnGetEscapeKeyUp = null;
-		// Past the guided tour, which holds the buildings' taps back.
-		Client.SetBool("Tutorial_initialParkComplete", true);
-		ParkScene.Register();
-		Application.LoadLevel("Park");
-		Frames(5);
-	}
-
-	static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-			EngineLoop.Frame(0.1f);
-	}
-
-	static ParkSceneScript Park { get { return MainControlScript.parkSceneController; } }
 
 	static void Visit(string city)
 	{
@@ -45,7 +27,7 @@ public class VisitTests
 	[InlineData("Willie")]
 	public void VisitCollectsUpToTheLimitAndBringsTheRewardHome(string city)
 	{
-		int soft = MainControlScript.Instance.PlayerSoftCurrency;
+		int soft = Main.PlayerSoftCurrency;
 		Visit(city);
 		Assert.Equal(ParkSceneScript.ParkSceneStates.Visit, Park.parkState);
 		Assert.Equal("0/3", Park.CollectionAmount.text);
@@ -62,10 +44,10 @@ public class VisitTests
 		Park.SendMessage("VisitOwnScene");
 		Frames(5);
 		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);
-		Assert.Equal(soft + 30, MainControlScript.Instance.PlayerSoftCurrency);
+		Assert.Equal(soft + 30, Main.PlayerSoftCurrency);
 
-		StartGame();
-		Assert.Equal(soft + 30, MainControlScript.Instance.PlayerSoftCurrency);
+		Restart(true, 5);
+		Assert.Equal(soft + 30, Main.PlayerSoftCurrency);
 		Visit(city);
 		Assert.True(Park.CollectionTimeText.activeSelf);
 		Assert.False(Plugins.currentFriendManager.CanCollect());
@@ -78,7 +60,7 @@ public class VisitTests
 		manager.Collect();
 		manager.Collect();
 		FriendCollectionManager.GiveRewards();
-		StartGame();
+		Restart(true, 5);
 		manager = FriendCollectionManager.GetFriendManager("friend_x");
 		Assert.Equal(2, manager.AmountCollected());
 
@@ -87,7 +69,7 @@ public class VisitTests
 		FriendCollectionManager.GiveRewards();
 		Assert.Equal(0, Client.GetInt("FriendManager_friend_x_CollectAmount"));
 		Assert.False(new FriendManager("friend_x").CanCollect());
-		StartGame();
+		Restart(true, 5);
 		Assert.False(FriendCollectionManager.GetFriendManager("friend_x").CanCollect());
 
 		Plugins.m.friends_city_reward_interval = 0.001f;
@@ -103,12 +85,12 @@ public class VisitTests
 	[Fact]
 	public void ASecondGiveRewardsGrantsNothing()
 	{
-		int soft = MainControlScript.Instance.PlayerSoftCurrency;
+		int soft = Main.PlayerSoftCurrency;
 		FriendCollectionManager.GetFriendManager("friend_x");
 		FriendCollectionManager.AmountToReward = 10;
 		FriendCollectionManager.GiveRewards();
 		FriendCollectionManager.GiveRewards();
-		Assert.Equal(soft + 10, MainControlScript.Instance.PlayerSoftCurrency);
+		Assert.Equal(soft + 10, Main.PlayerSoftCurrency);
 	}
 
 	[Fact]
