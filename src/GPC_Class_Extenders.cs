@@ -114,7 +114,7 @@ public static class GPC_Class_Extenders
 	public static Vector3 ToVector3(this string s)
 	{
 		string[] parts = s.Split(',');
-		return new Vector3(OBMELIA_Class_Extenders.Float(parts[0]), OBMELIA_Class_Extenders.Float(parts[1]), OBMELIA_Class_Extenders.Float(parts[2]));
+		return new Vector3(parts[0].Float(), parts[1].Float(), parts[2].Float());
 	}
 
 	public static void SetLayerRecursive(this GameObject go, int layer)

@@ -6,7 +6,8 @@ using System.Collections.Generic;
 /// <summary>
 /// Item counts kept in the save (Client): owned ("Inventory_<id>"), in storage
 /// ("InventoryStored_<id>") and redeemable, i.e. paid for but not yet placed
-/// ("InventoryRedeemable_<id>"). Changes of the owned count are announced.
+/// ("InventoryRedeemable_<id>"); a count not in the save is 0. Changes of the owned count are
+/// announced.
 /// </summary>
 public static class Inventory
 {
@@ -21,17 +22,17 @@ public static class Inventory
 
 	public static int GetItemQuantity(string id)
 	{
-		return Get("Inventory_" + id);
+		return Client.GetInt("Inventory_" + id);
 	}
 
 	public static int GetItemStoredQuantity(string id)
 	{
-		return Get("InventoryStored_" + id);
+		return Client.GetInt("InventoryStored_" + id);
 	}
 
 	public static int GetItemRedeemableQuantity(string id)
 	{
-		return Get("InventoryRedeemable_" + id);
+		return Client.GetInt("InventoryRedeemable_" + id);
 	}
 
 	public static void SetItemQuantity(string id, int q)
@@ -66,13 +67,5 @@ public static class Inventory
 	public static void IncrementItemStoredQuantity(string id, int delta)
 	{
 		Client.SetInt("InventoryStored_" + id, GetItemStoredQuantity(id) + delta);
-	}
-
-	/// <summary>
-	/// A count not in the save is 0 (and is not written).
-	/// </summary>
-	static int Get(string key)
-	{
-		return Client.HasKey(key) ? Client.GetInt(key) : 0;
 	}
 }

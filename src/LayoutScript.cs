@@ -145,7 +145,6 @@ public class LayoutScript : MonoBehaviour
 		}
 		else
 		{
-			Debug.Log(string.Format("Cannot place {0} at {1}, back to {2}", obj.name, obj.transform.localPosition, dec.pos));
 			resetObject(obj, true);
 		}
 	}

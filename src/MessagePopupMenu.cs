@@ -4,8 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// A message with a title and the options to answer it. A button sends ChooseOption with its option;
-/// closing hands the chosen option (null when closed without one) to onClosed.
+/// A message with a title and the options it lists; closing calls onClosed (with no option chosen).
 /// </summary>
 public class MessagePopupMenu : MenuScript
 {
@@ -14,7 +13,6 @@ public class MessagePopupMenu : MenuScript
 	public UILabel messageLabel;
 	public UILabel optionsLabel;
 	Action<string> onClosed;
-	string chosen;
 
 	void Awake()
 	{
@@ -27,14 +25,7 @@ public class MessagePopupMenu : MenuScript
 		messageLabel.text = message;
 		optionsLabel.text = options == null ? "OK" : string.Join(" | ", options);
 		this.onClosed = onClosed;
-		chosen = null;
 		OpenMenu();
-	}
-
-	public void ChooseOption(string option)
-	{
-		chosen = option;
-		CloseButton();
 	}
 
 	public override void CloseButton()
@@ -44,7 +35,7 @@ public class MessagePopupMenu : MenuScript
 		onClosed = null;
 		if (callback != null)
 		{
-			callback(chosen);
+			callback(null);
 		}
 	}
 }

@@ -48,7 +48,13 @@ public class Quest
 		return objectivesAmount[objective.ID].Int();
 	}
 
-	// Counts toward the objective's "Amount" (at least 1). True when the objective is met by this,
+	// The count that meets the objective: its "Amount", at least 1.
+	public static int AmountNeeded(ViewableItem objective)
+	{
+		return Mathf.Max(1, objective["Amount"].Int());
+	}
+
+	// Counts toward the objective's AmountNeeded. True when the objective is met by this,
 	// and the quest is completed when it was the last one.
 	public bool TryIncrementObjective(ViewableItem objective, int amount)
 	{
@@ -57,7 +63,7 @@ public class Quest
 
 		int count = GetAmount(objective) + amount;
 		objectivesAmount[objective.ID] = count.ToString();
-		if(count < Mathf.Max(1, objective["Amount"].Int()))
+		if(count < AmountNeeded(objective))
 			return false;
 
 		MarkObjectiveMet(objective);
@@ -70,7 +76,7 @@ public class Quest
 		bool changed = false;
 		foreach(ViewableItem objective in objectives){
 			if(state == QuestState.accepted && !objectivesCompleted.Contains(objective.ID) && QuestManager.IsStaticObjectiveMet(objective)){
-				objectivesAmount[objective.ID] = Mathf.Max(1, objective["Amount"].Int()).ToString();
+				objectivesAmount[objective.ID] = AmountNeeded(objective).ToString();
 				MarkObjectiveMet(objective);
 				changed = true;
 			}

@@ -20,12 +20,10 @@ public class QuestCompletedMenu : MenuScript
 	public static void OnQuestCompleted(Quest q)
 	{
 		List<string> rewards = new List<string>();
-		string[] fields = { "XP Reward", "Soft Currency Reward", "Hard Currency Reward" };
-		MainControlScript.CurrencyTypes[] types = { MainControlScript.CurrencyTypes.XP, MainControlScript.CurrencyTypes.SoftCurrency, MainControlScript.CurrencyTypes.HardCurrency };
-		for(int i = 0; i < fields.Length; i++){
-			int amount = q.data[fields[i]].Int();
+		foreach(var currency in Rewards.CurrencyFields){
+			int amount = q.data[currency.field].Int();
 			if(amount > 0)
-				rewards.Add(amount + " " + ToolHelper.GetCurrencyName(amount, types[i]));
+				rewards.Add(amount + " " + ToolHelper.GetCurrencyName(amount, currency.type));
 		}
 		List<ViewableItem> drops = GenericEditor.GetGroup("Group_Rewards_" + q.questID);
 		if(drops != null)

@@ -62,7 +62,7 @@ public class QuestMenu : MenuScript
 			}
 
 			foreach(ViewableItem objective in q.objectives){
-				int needed = Mathf.Max(1, objective["Amount"].Int());
+				int needed = Quest.AmountNeeded(objective);
 				row = AddRow(objective.ID, objective["Display Name"] + " " + Mathf.Min(q.GetAmount(objective), needed) + "/" + needed);
 				if(q.state == QuestState.accepted && QuestManager.IsObjectivesItemReadyToSubmit(q, objective)){
 					GpcBtn submit = row.FindRecursive("Submit Button").GetComponent<GpcBtn>();
@@ -96,7 +96,7 @@ public class QuestMenu : MenuScript
 	// Hands the objective's items in and advances it.
 	void Submit(Quest q, ViewableItem objective)
 	{
-		int amount = Mathf.Max(1, objective["Amount"].Int());
+		int amount = Quest.AmountNeeded(objective);
 		Inventory.IncrementItemQuantity(objective["Item"], -amount);
 		if(q.TryIncrementObjective(objective, amount))
 			QuestManager.RefreshQuests();

@@ -15,6 +15,15 @@ public static class Rewards
 	const string dropGroupPrefix = "Group_Rewards_";
 
 	/// <summary>
+	/// The reward fields and the currency each grants.
+	/// </summary>
+	public static readonly (string field, MainControlScript.CurrencyTypes type)[] CurrencyFields = {
+		("XP Reward", MainControlScript.CurrencyTypes.XP),
+		("Soft Currency Reward", MainControlScript.CurrencyTypes.SoftCurrency),
+		("Hard Currency Reward", MainControlScript.CurrencyTypes.HardCurrency)
+	};
+
+	/// <summary>
 	/// Grants the item's rewards and returns a row per reward given ("metricType", "Display Name",
 	/// "Amount", "Icon", "Icon Path"; drops also "ID", "Rarity", "DropChance"). rollDrops rolls
 	/// the drop table; save saves afterwards. The last two arguments are not used.
@@ -22,9 +31,10 @@ public static class Rewards
 	public static List<SerializableSortedStrings> GiveRewards(ViewableItem item, bool rollDrops = true, bool save = true, string suffix = null, object p4 = null, object p5 = null)
 	{
 		List<SerializableSortedStrings> given = new List<SerializableSortedStrings>();
-		GiveCurrency(item["XP Reward" + suffix].Int(), MainControlScript.CurrencyTypes.XP, given);
-		GiveCurrency(item["Soft Currency Reward" + suffix].Int(), MainControlScript.CurrencyTypes.SoftCurrency, given);
-		GiveCurrency(item["Hard Currency Reward" + suffix].Int(), MainControlScript.CurrencyTypes.HardCurrency, given);
+		foreach (var currency in CurrencyFields)
+		{
+			GiveCurrency(item[currency.field + suffix].Int(), currency.type, given);
+		}
 
 		List<ViewableItem> drops = GenericEditor.GetGroup(dropGroupPrefix + item.ID);
 		if (rollDrops && drops != null)
@@ -72,14 +82,7 @@ public static class Rewards
 		{
 			return;
 		}
-		if (type == MainControlScript.CurrencyTypes.XP)
-		{
-			MainControlScript.Instance.AdjustXP(amount);
-		}
-		else
-		{
-			MainControlScript.Instance.AdjustCurrency(amount, type, false);
-		}
+		MainControlScript.Instance.AdjustCurrency(amount, type, false);
 		ViewableItem currency = GenericEditor.GetItem(type.ToString());
 		given.Add(new SerializableSortedStrings(
 			"metricType", type.ToString(),

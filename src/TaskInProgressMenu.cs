@@ -15,7 +15,7 @@ public class TaskInProgressMenu : MenuScript
 	void Awake()
 	{
 		Ref = this;
-		TitleText = OBMELIA_NGUI_Extender.label(transform.FindRecursive("TitleText"));
+		TitleText = transform.FindRecursive("TitleText").label();
 		// TimerSpeedUpMenu moves task.finishTime earlier itself.
 		transform.FindRecursive("ButtonSpeedUp").GetComponent<GpcBtn>().OnClickCallback = b =>
 			TimerSpeedUpMenu.Ref.OpenMenu(task.finishTime, minutes => MainControlScript.Save());

@@ -21,7 +21,7 @@ public class TasksMenuScript : MenuScript
 
 	void Awake()
 	{
-		TitleText = OBMELIA_NGUI_Extender.label(transform.FindRecursive("TitleText"));
+		TitleText = transform.FindRecursive("TitleText").label();
 		itemTemplate = transform.FindRecursive("Task Template");
 		itemTemplate.SetActive(false);
 	}

@@ -1,5 +1,5 @@
-// Stands in for NGUI's UIImageButton: swaps its target sprite between the normal, pressed and disabled
-// sprites as it is pressed (UICamera sends OnPress) and its collider is switched off.
+// Stands in for NGUI's UIImageButton: shows the pressed sprite on its target sprite while it is pressed (UICamera
+// sends OnPress), else the normal one, unless its collider is switched off.
 using UnityEngine;
 
 public class UIImageButton : MonoBehaviour {
@@ -7,7 +7,6 @@ public class UIImageButton : MonoBehaviour {
 	public string normalSprite;
 	public string hoverSprite;
 	public string pressedSprite;
-	public string disabledSprite;
 
 	void Awake() {
 		if (target == null)
@@ -27,7 +26,8 @@ public class UIImageButton : MonoBehaviour {
 
 	void UpdateImage() {
 		Collider col = GetComponent<Collider>();
-		SetSprite(col != null && !col.enabled ? disabledSprite : normalSprite);
+		if (col == null || col.enabled)
+			SetSprite(normalSprite);
 	}
 
 	void SetSprite(string sprite) {

@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIPanel: its alpha multiplies that of the widgets under it (UIWidget.finalAlpha).
+// Stands in for NGUI's UIPanel: the alpha of the UI under it (faded by TweenAlpha); nothing is drawn.
 using UnityEngine;
 
 public class UIPanel : MonoBehaviour {

@@ -1,17 +1,14 @@
 // Stands in for NGUI's UITweener, the base of its tweens: Play runs it over its duration in Update, forward
-// or reverse, linearly; at the end it disables itself and sends callWhenFinished to its receiver.
+// or reverse, linearly; at the end it disables itself and sends callWhenFinished to its object.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour {
 	public float duration = 1f;
 	public int tweenGroup = 0;
-	public GameObject eventReceiver;
 	public string callWhenFinished;
 
 	float mFactor = 0f;
 	bool mForward = true;
-
-	public float factor { get { return mFactor; } }
 
 	void Update() {
 		mFactor = duration > 0f ? mFactor + (mForward ? 1f : -1f) * Time.deltaTime / duration : (mForward ? 1f : 0f);
@@ -21,7 +18,7 @@ public abstract class UITweener : MonoBehaviour {
 		if (finished) {
 			enabled = false;
 			if (!string.IsNullOrEmpty(callWhenFinished))
-				(eventReceiver != null ? eventReceiver : gameObject).SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
+				gameObject.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

@@ -1,5 +1,5 @@
 // Stands in for the maker's friend-city server: the friends' cities and the named levels come from the
-// settings as save strings; the player's own upload is kept in memory. A visited city is never written back.
+// settings as save strings; the player's own upload is logged. A visited city is never written back.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using RGPlugins.Utilities;
@@ -9,16 +9,13 @@ namespace RGPlugins {
 		public class City {
 			public string id;
 			public string name;
-			public string imageUrl;
 			public string saveData;
 		}
-
-		public static string UploadedSave { get; private set; }
 
 		public static List<City> GetFriendCities() {
 			List<City> cities = new List<City>();
 			foreach (JsonNode n in ServiceSettings.Get("friendCities").AsArray())
-				cities.Add(new City { id = (string)n["id"], name = (string)n["name"], imageUrl = (string)n["imageUrl"], saveData = (string)n["saveData"] });
+				cities.Add(new City { id = (string)n["id"], name = (string)n["name"], saveData = (string)n["saveData"] });
 			return cities;
 		}
 
@@ -27,7 +24,6 @@ namespace RGPlugins {
 		}
 
 		public static void UploadSave(string data) {
-			UploadedSave = data;
 			RGPluginsLogs.Log("AsyncServer: save uploaded, " + (data == null ? 0 : data.Length) + " characters");
 		}
 	}

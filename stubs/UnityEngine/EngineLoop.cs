@@ -10,7 +10,6 @@ namespace UnityEngine
 {
 	public static class EngineLoop
 	{
-		public static bool quitRequested;
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -51,8 +50,6 @@ namespace UnityEngine
 			foreach (var g in objects.ToArray()) if (g.transform.parentT is null) DestroyNow(g);
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); pending.Clear();
 			building = 0;
-			quitRequested = false;
-			Application.loadedLevelName = "";
 			Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Resources.Reset();
 		}
 
@@ -116,20 +113,16 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool Load(string name, bool additive)
+		internal static void Load(string name, bool additive)
 		{
 			if (!scenes.TryGetValue(name, out var build))
 			{
 				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
-				return false;
+				return;
 			}
 			if (!additive)
-			{
 				foreach (var g in objects.ToArray()) if (g.transform.parentT is null && !g.keep) DestroyNow(g);
-				Application.loadedLevelName = name;
-			}
 			Build(build);
-			return true;
 		}
 
 		internal static void DestroyNow(Object o)
@@ -183,19 +176,14 @@ namespace UnityEngine
 
 			internal void Run()
 			{
-				while (!done && Time.time >= at)
-				{
-					if (owner.destroyed) { done = true; return; }
-					if (rate > 0) at += rate; else done = true;
-					var m = Method(owner.GetType(), name, 0);
-					if (m == null)
-					{
-						Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");
-						done = true;
-						return;
-					}
+				if (done || Time.time < at) return;
+				if (rate > 0) at += rate; else done = true;
+				if (owner.destroyed) { done = true; return; }
+				var m = Method(owner.GetType(), name, 0);
+				if (m == null)
+					Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");
+				else
 					Call(owner, m, null);
-				}
 			}
 		}
 	}
@@ -211,17 +199,13 @@ namespace UnityEngine
 	// Resumes at the end of the current frame (or of the next one, when yielded between frames).
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; }
-		public float progress { get; internal set; }
-	}
+	// Scene loading here is done at once.
+	public class AsyncOperation : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string method;
 		internal object wait;
 		internal float resumeAt;
 		internal int lastFrame = -1;
@@ -234,7 +218,6 @@ namespace UnityEngine
 		{
 			WaitForSeconds _ => Time.time >= resumeAt,
 			Coroutine c => c.done,
-			AsyncOperation op => op.isDone,
 			WaitForEndOfFrame _ => false,
 			_ => true
 		};
@@ -278,26 +261,21 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
-		public static float timeScale { get; set; } = 1;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		internal static void Advance(float dt)
 		{
 			frameCount++;
-			unscaledDeltaTime = dt;
-			deltaTime = dt * timeScale;
-			time += deltaTime;
+			deltaTime = dt;
+			time += dt;
 			realtimeSinceStartup += dt;
 		}
 		internal static void Reset()
 		{
-			deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0;
+			deltaTime = time = realtimeSinceStartup = 0;
 			frameCount = 0;
-			timeScale = 1;
 		}
 	}
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false) { foreach (var t in components) AddComponent(t); }
 		// An asset (a loaded prefab) is not in the scene: no messages, not found by Find.
 		internal GameObject(string name, bool asset)
 		{
@@ -43,21 +42,13 @@ namespace UnityEngine
 			foreach (var c in components.ToArray()) EngineLoop.Refresh(c);
 			foreach (var t in transform.children.ToArray()) t.go.RefreshTree();
 		}
-		public bool CompareTag(string tag) => this.tag == tag;
 
 		public Camera camera => GetComponent<Camera>();
 		public Collider collider => GetComponent<Collider>();
 		public Animation animation => GetComponent<Animation>();
-		public Renderer renderer => GetComponent<Renderer>();
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(Type componentType)
-		{
-			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				if (GetComponent(r.m_Type0) is null) AddComponent(r.m_Type0);
-			return Attach(componentType);
-		}
-		internal Component Attach(Type type)
+		public Component AddComponent(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
@@ -73,11 +64,8 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component[] GetComponents(Type type) => components.FindAll(type.IsInstanceOfType).ToArray();
 		public T[] GetComponents<T>() => Typed<T>(components.FindAll(typeof(T).IsInstanceOfType));
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) { var l = Gather(type, includeInactive); return l.Count > 0 ? l[0] : null; }
-		public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Gather(type, includeInactive).ToArray();
+		public T GetComponentInChildren<T>(bool includeInactive = false) { var l = Gather(typeof(T), includeInactive); return l.Count > 0 ? (T)(object)l[0] : default; }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Typed<T>(Gather(typeof(T), includeInactive));
 		public T GetComponentInParent<T>()
 		{
@@ -139,8 +127,5 @@ namespace UnityEngine
 			}
 			return !rooted || t is null;
 		}
-		public static GameObject FindWithTag(string tag) => EngineLoop.objects.Find(g => g.activeInHierarchy && g.tag == tag);
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) => EngineLoop.objects.FindAll(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}
 }

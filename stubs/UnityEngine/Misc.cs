@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static void Log(object message) => Write("", message);
 		public static void Log(object message, Object context) => Write("", message);
 		public static void LogWarning(object message) => Write("[warning] ", message);
-		public static void LogWarning(object message, Object context) => Write("[warning] ", message);
 		public static void LogError(object message) => Write("[error] ", message);
 		public static void LogError(object message, Object context) => Write("[error] ", message);
 		public static void LogException(Exception exception)
@@ -25,7 +24,6 @@ namespace UnityEngine
 			var at = exception.StackTrace?.Split('\n')[0].Trim();
 			Write("[error] ", exception.GetType().FullName + ": " + exception.Message + (at == null ? "" : " (" + at + ")"));
 		}
-		public static void LogException(Exception exception, Object context) => LogException(exception);
 		static void Write(string prefix, object message) => Console.WriteLine(prefix + (message ?? "Null"));
 	}
 
@@ -35,7 +33,6 @@ namespace UnityEngine
 		{
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 		}
 		static Store store;
 		static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.json");
@@ -43,18 +40,11 @@ namespace UnityEngine
 
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
-		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-		public static float GetFloat(string key) => GetFloat(key, 0);
-		public static float GetFloat(string key, float defaultValue) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
 		public static void SetString(string key, string value) { Remove(key); S.strings[key] = value; Save(); }
 		public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; Save(); }
-		public static bool HasKey(string key) => S.strings.ContainsKey(key) || S.ints.ContainsKey(key) || S.floats.ContainsKey(key);
-		public static void DeleteKey(string key) { Remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); Save(); }
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(S));
-		static void Remove(string key) { S.strings.Remove(key); S.ints.Remove(key); S.floats.Remove(key); }
+		static void Remove(string key) { S.strings.Remove(key); S.ints.Remove(key); }
 		internal static void Reset() => store = null;
 	}
 
@@ -73,16 +63,16 @@ namespace UnityEngine
 		}
 		public static bool isPlaying => true;
 		public static bool isEditor => false;
-		public static string loadedLevelName { get; internal set; } = "";
-		public static void Quit() => EngineLoop.quitRequested = true;
 
 		// Runs the builder the host registered with EngineLoop.RegisterScene; LoadLevel first destroys the scene
 		// objects not kept by DontDestroyOnLoad.
 		public static void LoadLevel(string name) => EngineLoop.Load(name, false);
-		public static void LoadLevelAdditive(string name) => EngineLoop.Load(name, true);
-		public static AsyncOperation LoadLevelAsync(string name) => Loaded(EngineLoop.Load(name, false));
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) => Loaded(EngineLoop.Load(name, true));
-		static AsyncOperation Loaded(bool ok) => new AsyncOperation { isDone = true, progress = ok ? 1 : 0 };
+		// Done at once.
+		public static AsyncOperation LoadLevelAdditiveAsync(string name)
+		{
+			EngineLoop.Load(name, true);
+			return new AsyncOperation();
+		}
 
 		// A white PNG of the screen's size times superSize.
 		public static void CaptureScreenshot(string filename) => CaptureScreenshot(filename, 0);
@@ -132,26 +122,15 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
-		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		// Text from <program folder>/Resources/<path>.json|.txt|.bytes; for anything else a blank asset named after the
 		// path, the same one for each load. A prefab is an asset: Instantiate it to get a scene object.
-		public static Object Load(string path, Type systemTypeInstance)
+		public static T Load<T>(string path) where T : Object
 		{
-			var type = systemTypeInstance;
-			if (type == typeof(TextAsset) || type == typeof(Object))
-			{
-				if (Cached("text:" + path, () => Text(path)) is TextAsset text) return text;
-				if (type == typeof(TextAsset)) return null;
-			}
+			if (typeof(T) == typeof(TextAsset)) return (T)Cached("text:" + path, () => Text(path));
 			var blankName = path.Substring(path.LastIndexOf('/') + 1);
-			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-			{
-				var prefab = (GameObject)Cached("prefab:" + path, () => new GameObject(blankName, true));
-				return type == typeof(Object) || type == typeof(GameObject) ? prefab : prefab.GetComponent(type) ?? prefab.AddComponent(type);
-			}
-			return Cached(type.FullName + ":" + path, () => {
-				var o = typeof(Texture).IsAssignableFrom(type) ? new Texture2D(1, 1) : (Object)Activator.CreateInstance(type);
+			if (typeof(T) == typeof(GameObject)) return (T)Cached("prefab:" + path, () => new GameObject(blankName, true));
+			return (T)Cached(typeof(T).FullName + ":" + path, () => {
+				var o = (Object)Activator.CreateInstance(typeof(T));
 				o.name = blankName;
 				return o;
 			});
@@ -176,12 +155,11 @@ namespace UnityEngine
 	// Set by the host before each EngineLoop.Frame; the one-frame states (key and button down/up) clear after it.
 	public static class Input
 	{
-		static readonly HashSet<string> down = new HashSet<string>(), up = new HashSet<string>(), held = new HashSet<string>();
+		static readonly HashSet<string> down = new HashSet<string>();
 		static bool mouseHeld, mouseDown, mouseUp;
 		static Touch[] touchList = new Touch[0];
 
-		public static void SetKeyDown(string name) { down.Add(name); held.Add(name); }
-		public static void SetKeyUp(string name) { up.Add(name); held.Remove(name); }
+		public static void SetKeyDown(string name) => down.Add(name);
 		public static void SetMouse(Vector3 screenPosition, bool buttonDown)
 		{
 			mousePosition = screenPosition;
@@ -193,52 +171,26 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; private set; }
 		public static bool GetKeyDown(string name) => down.Contains(name);
-		public static bool GetKeyDown(KeyCode key) => GetKeyDown(Name(key));
-		public static bool GetKeyUp(string name) => up.Contains(name);
-		public static bool GetKeyUp(KeyCode key) => GetKeyUp(Name(key));
-		public static bool GetKey(string name) => held.Contains(name);
-		public static bool GetKey(KeyCode key) => GetKey(Name(key));
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 		public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
 		public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
 		public static int touchCount => touchList.Length;
 		public static Touch GetTouch(int index) => touchList[index];
 
-		// Unity's key names: "a", "1", "escape", "space", "up"...
-		static string Name(KeyCode k) => k switch
-		{
-			KeyCode.UpArrow => "up", KeyCode.DownArrow => "down", KeyCode.LeftArrow => "left", KeyCode.RightArrow => "right",
-			_ when k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9 || k >= KeyCode.A && k <= KeyCode.Z => ((char)(int)k).ToString(),
-			_ => k.ToString().ToLowerInvariant()
-		};
-		internal static void EndFrame() { down.Clear(); up.Clear(); mouseDown = mouseUp = false; }
+		internal static void EndFrame() { down.Clear(); mouseDown = mouseUp = false; }
 		internal static void Reset()
 		{
 			EndFrame();
-			held.Clear();
 			mouseHeld = false;
 			mousePosition = Vector3.zero;
 			touchList = new Touch[0];
 		}
 	}
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
-	}
-
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	// The host may set the size.
@@ -269,9 +221,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random rng = new System.Random();
-		static int seedValue;
-		public static int seed { get => seedValue; set { seedValue = value; rng = new System.Random(value); } }
+		static readonly System.Random rng = new System.Random();
 		public static float value => (float)rng.NextDouble();
 		public static float Range(float min, float max) => min + value * (max - min);
 		public static int Range(int min, int max) => min < max ? rng.Next(min, max) : min;
@@ -279,32 +229,15 @@ namespace UnityEngine
 		{
 			get { while (true) { var v = new Vector2(value * 2 - 1, value * 2 - 1); if (v.sqrMagnitude <= 1) return v; } }
 		}
-		public static Vector3 insideUnitSphere
-		{
-			get { while (true) { var v = new Vector3(value * 2 - 1, value * 2 - 1, value * 2 - 1); if (v.sqrMagnitude <= 1) return v; } }
-		}
 	}
 
 	public sealed class ExecuteInEditMode : Attribute { }
 	public sealed class SerializeField : Attribute { }
 	public sealed class HideInInspector : Attribute { }
-	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	public sealed class RangeAttribute : Attribute
-	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-	}
-	// AddComponent adds the required component first when the object lacks it.
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-	}
+	public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
 	public enum Space { World = 0, Self = 1 }
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 }
 
 // Empty, so that `using UnityEngine.UI;` compiles (the game's UI is NGUI).

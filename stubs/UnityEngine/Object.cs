@@ -10,13 +10,10 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int lastId;
-		internal int id = ++lastId;
 		internal bool destroyed;
 		string objectName = "";
 
 		public virtual string name { get => objectName; set => objectName = value; }
-		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		static bool Dead(Object o) => o is null || o.destroyed;
@@ -42,7 +39,7 @@ namespace UnityEngine
 		{
 			if (Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			var src = original as GameObject ?? (original as Component)?.gameObject;
-			if (src is null) { var o = (Object)original.MemberwiseClone(); o.id = ++lastId; return o; }
+			if (src is null) return (Object)original.MemberwiseClone();
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			// Awake/OnEnable of the copies wait until every field is copied, as Unity's copy is complete before Awake.
 			EngineLoop.Build(() => {
@@ -64,7 +61,7 @@ namespace UnityEngine
 			var t = g.transform;
 			t.SetLocal(src.transform.localPosition, src.transform.localRotation, src.transform.localScale);
 			if (!(parent is null)) { t.parentT = parent; parent.children.Add(t); }
-			foreach (var c in src.components) if (!(c is Transform)) map[c] = g.Attach(c.GetType());
+			foreach (var c in src.components) if (!(c is Transform)) map[c] = g.AddComponent(c.GetType());
 			foreach (var child in src.transform.children) Clone(child.go, t, map);
 			return g;
 		}

@@ -9,33 +9,28 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public int cullingMask { get; set; } = -1;
-		public float depth { get; set; }
 		public float fieldOfView { get; set; } = 60;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5;
 		public float aspect => (float)Screen.width / Screen.height;
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 
 		// The first enabled camera on an active object tagged "MainCamera", else the first enabled camera.
 		public static Camera main
 		{
 			get
 			{
-				var all = allCameras;
-				return Array.Find(all, c => c.CompareTag("MainCamera")) ?? (all.Length > 0 ? all[0] : null);
-			}
-		}
-		public static Camera[] allCameras
-		{
-			get
-			{
-				var list = new List<Camera>();
+				Camera first = null;
 				foreach (var g in EngineLoop.objects)
-					if (g.activeInHierarchy) foreach (var c in g.components) if (c is Camera cam && cam.enabled) list.Add(cam);
-				return list.ToArray();
+					if (g.activeInHierarchy)
+						foreach (var c in g.components)
+							if (c is Camera cam && cam.enabled)
+							{
+								if (g.tag == "MainCamera") return cam;
+								first ??= cam;
+							}
+				return first;
 			}
 		}
 
@@ -48,7 +43,6 @@ namespace UnityEngine
 			return new Vector3(nx * h * aspect * z, ny * h * z, z);
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 position) => transform.position + transform.rotation * Local(position.x, position.y, position.z);
-		public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			var origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -68,11 +62,6 @@ namespace UnityEngine
 				sy = l.y / (l.z * h);
 			}
 			return new Vector3((sx + 1) / 2 * Screen.width, (sy + 1) / 2 * Screen.height, l.z);
-		}
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			var s = WorldToScreenPoint(position);
-			return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
 		}
 	}
 
@@ -101,42 +90,17 @@ namespace UnityEngine
 		}
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public override Bounds bounds
-		{
-			get
-			{
-				var s = transform.lossyScale;
-				float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-				return new Bounds(transform.TransformPoint(center), Vector3.one * (2 * r));
-			}
-		}
-	}
-
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
 			SphereCast(ray, 0, out hitInfo, maxDistance, layerMask);
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-			Raycast(ray, out _, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-			Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-			Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-			Hits(ray, 0, maxDistance, layerMask).ToArray();
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			var hits = Hits(ray, radius, maxDistance, layerMask);
 			hitInfo = hits.Count > 0 ? hits[0] : default;
 			return hits.Count > 0;
 		}
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers) =>
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
 			Colliders(layerMask).FindAll(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
 
 		// Nearest first. A cast that starts inside a box does not hit it, like Unity.
@@ -172,10 +136,6 @@ namespace UnityEngine
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
 			null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null };
 
-		public int value { get; set; }
-		public static implicit operator int(LayerMask mask) => mask.value;
-		public static implicit operator LayerMask(int value) => new LayerMask { value = value };
-
 		// Unity's built-in layers; any other name gets the next free index from 8, kept for the run.
 		public static int NameToLayer(string layerName)
 		{
@@ -184,13 +144,6 @@ namespace UnityEngine
 			i = Array.IndexOf(names, null, 8);
 			if (i >= 0) names[i] = layerName;
 			return i;
-		}
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
 		}
 	}
 

@@ -29,20 +29,16 @@ namespace UnityEngine
 			get => parentT is null ? lr : parentT.rotation * lr;
 			set => lr = parentT is null ? value : Quaternion.Inverse(parentT.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentT is null ? ls : Vector3.Scale(parentT.lossyScale, ls);
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 
-		public Transform parent { get => parentT; set => SetParent(value); }
+		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public int GetSiblingIndex() => parentT is null
 			? EngineLoop.objects.FindAll(g => g.transform.parentT is null).FindIndex(g => g.transform == this) : parentT.children.IndexOf(this);
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-		public void SetParent(Transform parent) => SetParent(parent, true);
 		// Keeps the world pose by default, like Unity; (de)activation that follows calls OnEnable/OnDisable.
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
@@ -85,28 +81,13 @@ namespace UnityEngine
 			var v = parentT is null ? position : parentT.InverseTransformPoint(position);
 			return Div(Quaternion.Inverse(lr) * (v - lp), ls);
 		}
-		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 		static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 
-		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self) => Turn(Quaternion.Euler(eulerAngles), relativeTo);
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) => Turn(Quaternion.Euler(xAngle, yAngle, zAngle), relativeTo);
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Turn(Quaternion.AngleAxis(angle, axis), relativeTo);
-		void Turn(Quaternion q, Space relativeTo)
+		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
 		{
+			var q = Quaternion.Euler(xAngle, yAngle, zAngle);
 			if (relativeTo == Space.Self) lr = lr * q;
 			else rotation = q * rotation;
-		}
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			var d = worldPosition - position;
-			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
 		}
 	}
 }
