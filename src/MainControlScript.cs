@@ -59,6 +59,8 @@ public class MainControlScript : MonoBehaviour
 		craftItems = LoadRecords("CraftItems", CraftItem.Deserialize);
 		quests = LoadRecords("Quests", Quest.Deserialize);
 		taskDatas = LoadRecords("TaskDatas", TaskData.Deserialize);
+		// A new game's recurring quests start one interval from now.
+		QuestManager.nextTimeToUpdateRecurringQuestPool = new DateTime(long.Parse(Client.GetString("NextRecurringQuestTime", InternetChecker.dateTimeNow.Ticks.ToString())));
 	}
 
 	void Start()
@@ -93,6 +95,7 @@ public class MainControlScript : MonoBehaviour
 		Client.SetString("CraftItems", string.Join("\n", mc.craftItems.Select(entry => entry.Serialize())));
 		Client.SetString("Quests", string.Join("\n", mc.quests.Select(entry => entry.Serialize())));
 		Client.SetString("TaskDatas", string.Join("\n", mc.taskDatas.Select(entry => entry.Serialize())));
+		Client.SetString("NextRecurringQuestTime", QuestManager.nextTimeToUpdateRecurringQuestPool.Ticks.ToString());
 		Client.Ref.Save();
 	}
 

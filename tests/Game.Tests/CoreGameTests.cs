@@ -37,11 +37,14 @@ public class CoreGameTests
 		Main.AdjustHardCurrency(-5);
 		Main.AdjustXP(MainControlScript.XPForNextLevel(Main.PlayerLevel));
 		int level = Main.PlayerLevel, xp = Main.PlayerXP, soft = Main.PlayerSoftCurrency, hard = Main.PlayerHardCurrency;
+		DateTime nextQuest = QuestManager.nextTimeToUpdateRecurringQuestPool = DateTime.Now.AddDays(1);
 		MainControlScript.Save();
 		Frames(1);
+		QuestManager.nextTimeToUpdateRecurringQuestPool = DateTime.MinValue;
 
 		Restart(frames: 5);
 		Assert.Equal(new[] { level, xp, soft, hard }, new[] { Main.PlayerLevel, Main.PlayerXP, Main.PlayerSoftCurrency, Main.PlayerHardCurrency });
+		Assert.Equal(nextQuest, QuestManager.nextTimeToUpdateRecurringQuestPool);
 		Assert.Equal(soft.ToString(), Park.SoftCurrencyText.text);
 		Assert.Equal(level.ToString(), Park.LevelText.text);
 	}
