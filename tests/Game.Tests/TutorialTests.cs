@@ -125,6 +125,26 @@ public class TutorialTests : IDisposable
 	}
 
 	[Fact]
+	public void LandExpansionAndCharacterLocateToursStartWhenTheirQuestsAreAccepted()
+	{
+		Restart(true, 5);
+		QuestManager.GetAvailableQuest("8793dc5f-ab45-461d-a756-e90ad096ee67").SetState(QuestState.completed);
+		Main.AdjustXP(MainControlScript.XPForNextLevel(1) - Main.PlayerXP);
+		Frames(2);
+		Assert.False(Shown("LandExpansion0"));
+		Assert.False(Shown("CharacterLocateMenu1"));
+
+		// Willie, done with the welcome, and Phil offer them at level 2.
+		QuestManager.AcceptQuest(QuestManager.GetAvailableQuest("8793dc5f-ab45-461d-a756-e90ad096ee67"));
+		Frames(2);
+		Assert.True(Shown("LandExpansion0"));
+		Assert.False(Shown("CharacterLocateMenu1"));
+		QuestManager.AcceptQuest(QuestManager.GetAvailableQuest("c37757da-616f-4055-96db-1e157395ba64"));
+		Frames(2);
+		Assert.True(Shown("CharacterLocateMenu1"));
+	}
+
+	[Fact]
 	public void LevelsTwoAndThreeLogTheirFtueMetrics()
 	{
 		Restart(true, 5);
