@@ -130,6 +130,9 @@ public class TutorialTests : IDisposable
 		Restart(true, 5);
 		QuestManager.GetAvailableQuest("8793dc5f-ab45-461d-a756-e90ad096ee67").SetState(QuestState.completed);
 		Main.AdjustXP(MainControlScript.XPForNextLevel(1) - Main.PlayerXP);
+		// The level-up may draw a random recurring quest that holds Willie or Phil; none here.
+		Main.quests.RemoveAll(q => !string.IsNullOrEmpty(q.data["Recurring Quest Type"]));
+		QuestManager.RefreshQuests(false);
 		Frames(2);
 		Assert.False(Shown("LandExpansion0"));
 		Assert.False(Shown("CharacterLocateMenu1"));
