@@ -32,7 +32,6 @@ public static class ParkScene
 		game.AddComponent<Plugins>();
 		BuildAsyncMenu();
 		mainControl.GameInput = game.AddComponent<GameInputClass>();
-		new GameObject("RGMainMenuAdSDK").AddComponent<RGMainMenuAdSDK>();
 
 		// The tour sets the camera's local position to (464.3, 23.2, 506.9): from there the rig
 		// shows the characters by the cabin.
@@ -130,6 +129,14 @@ public static class ParkScene
 		park.VisitModeButtons.SetActive(false);
 		park.CameraModeButtons = Child(gui, "uiCameraMode");
 		Button(park.CameraModeButtons, "Take Picture Button");
+
+		// The perfect indicator grows from nothing as it shows; its tween's end goes to the park.
+		UISprite perfect = Add<UISprite>(gui, "PerfectIndicator");
+		perfect.spriteName = "perfect";
+		park.PerfectIndicatorTween = perfect.gameObject.AddComponent<TweenScale>();
+		park.PerfectIndicatorTween.from = Vector3.zero;
+		park.PerfectIndicatorTween.eventReceiver = park.gameObject;
+		park.PerfectIndicatorTween.callWhenFinished = "OnPerfectAnimFinished";
 	}
 
 	// The slider under the main menu button: its entries top to bottom, each under the name the park
@@ -295,6 +302,7 @@ public static class ParkScene
 		Add<UILabel>(confirm.menuRoot, "Quantity");
 		Add<UISprite>(confirm.menuRoot, "CurrencyIcon");
 		Add<UILabel>(confirm.menuRoot, "Cost");
+		Add<UILabel>(confirm.menuRoot, "ConfirmButton").text = "Buy";
 
 		CraftingMenu crafting = Menu<CraftingMenu>(center, "CraftingMenu");
 		Add<UILabel>(crafting.menuRoot, "TitleText");
@@ -307,7 +315,9 @@ public static class ParkScene
 		recipes.Template = Child(recipes.gameObject, "Template").transform;
 	}
 
-	// The tutorial's own UI camera, whose children are the tutorial steps.
+	// The tutorial's own UI camera, whose children are the tutorial steps, and the hidden templates
+	// of what the tour puts in the park: the highlight where a building goes, the markers of the path
+	// steps' tiles (both tappable on the ground), the beaver dam's explosion.
 	static void BuildTutorial(ParkSceneScript park, GameObject gui)
 	{
 		GameObject cam = Child(gui.transform.parent.gameObject, "Tutorial Camera");
@@ -316,13 +326,21 @@ public static class ParkScene
 		BuildTutorialSteps(cam);
 		ParkSceneTutorial tutorial = cam.AddComponent<ParkSceneTutorial>();
 		tutorial.allUi = new GameObject[] { park.topBarPanel.gameObject, park.NormalModeButtons, park.EditModeButtons, Child(gui, "uiCommon") };
+		GameObject prefabs = new GameObject("Tutorial Prefabs");
+		prefabs.SetActive(false);
+		tutorial.placeBuildingHighlightPrefab = Child(prefabs, "Place Building Highlight");
+		tutorial.placeBuildingHighlightPrefab.AddComponent<BoxCollider>().size = new Vector3(4f, 0.1f, 4f);
+		tutorial.pathPlacementInidcatorPrefab = Child(prefabs, "Path Placement Indicator");
+		tutorial.pathPlacementInidcatorPrefab.AddComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
+		tutorial.beaverDamExplosionPrefab = Child(prefabs, "Beaver Dam Explosion");
 	}
 
 	// The developer switches (all off, awake before the tutorial reads them) and the tutorial's
-	// steps, each shown after the one before it: its arrow and dimmer, and the button it asks for.
-	// The path steps are tiles on the ground that continue the starting path (x 15-24, z 15 of the
-	// 60 by 60 grid centred on the origin) eastwards; Kitchen7 waits for its recipe. The feature
-	// tours follow the initial sequence.
+	// steps, each shown after the one before it: its arrow and dimmer, and a card's button. The steps
+	// that ask for something else have none: a tap on the character, the HUD's or a menu's buttons,
+	// the building's placement, the path tiles; Kitchen7 waits for its recipe. The path steps are
+	// tiles on the ground that continue the starting path (x 15-24, z 15 of the 60 by 60 grid centred
+	// on the origin) eastwards. The feature tours follow the initial sequence.
 	static void BuildTutorialSteps(GameObject tutorial)
 	{
 		new GameObject("CheatsUI").AddComponent<CheatsUI>();
@@ -344,7 +362,7 @@ public static class ParkScene
 			Add<UISprite>(tut.gameObject, "Dimmer").spriteName = "dimmer";
 			if (step.StartsWith("Paths"))
 				tut.transform.position = new Vector3(-3f + 3f * tile++, 0f, -15f);
-			else if (step != "Initial1" && step != "Initial2" && step != "Kitchen7")
+			else if (!" Initial1 Initial2 Initial4 Initial5 Initial6 Initial7 Initial8 Initial9 Initial10 Initial11 Initial12 Initial15 Initial16 Kitchen7 ".Contains(" " + step + " "))
 			{
 				GpcBtn button = Add<GpcBtn>(tut.gameObject, "Button");
 				button.gameObject.AddComponent<UILabel>().text = "OK";
@@ -364,7 +382,6 @@ public static class ParkScene
 		fireworksToggle.go = park.Fireworks;
 		fireworksToggle.startActive = false;
 		park.CollectFX = new GameObject("CollectFX");
-		park.PerfectIndicatorTween = new GameObject("PerfectIndicator").AddComponent<TweenScale>();
 		park.bounceIconTemplate = new GameObject("BounceIcon").AddComponent<BounceIconScript>();
 		park.splashDooberTemplate = new GameObject("SplashDoober").AddComponent<SplashDooberScript>();
 		park.splashDooberPerfectTemplate = new GameObject("SplashDooberPerfect").AddComponent<SplashDooberScript>();

@@ -15,9 +15,11 @@ public static class Program
 	public static int Main()
 	{
 		ParkScene.Register();
-		// The game's start: the SDK's ad and push managers, once a run, before the first scene.
+		// The game's start: the SDK's ad and push managers and its ad object (kept across loads),
+		// once a run, before the first scene.
 		AdsManager.Initialize();
 		RGPushNotificationManager.Initialize();
+		new GameObject("RGMainMenuAdSDK").AddComponent<RGMainMenuAdSDK>();
 		Application.LoadLevel("Park");
 		Run(0.5f);
 		string line;
@@ -33,15 +35,16 @@ public static class Program
 		return 0;
 	}
 
-	// Runs one command; false ends the session.
+	// Runs one command; false ends the session. A tap or a button's message comes a frame after
+	// the screen the user saw, as on a device.
 	public static bool Execute(string line)
 	{
 		string[] words = line.Split(' ', 2);
 		string rest = words.Length > 1 ? words[1].Trim() : "";
 		switch (words[0])
 		{
-			case "tap": Tap(rest); break;
-			case "send": Send(rest); break;
+			case "tap": Frame(); Tap(rest); break;
+			case "send": Frame(); Send(rest); break;
 			case "key": Input.SetKeyDown(rest); Frame(); break;
 			case "wait": Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 			case "show": Console.WriteLine(UIScreen.Dump() + World()); break;
@@ -51,24 +54,27 @@ public static class Program
 		return true;
 	}
 
-	// A path may end in "#n" for the n-th of the siblings that share its name (from 0).
+	// Any part of a path may end in "#n" for the n-th of the siblings that share its name (from 0).
 	static GameObject Find(string path)
 	{
-		string[] parts = path.Split('#');
-		GameObject go = GameObject.Find(parts[0]);
-		if (go != null && parts.Length > 1 && go.transform.parent != null)
+		Transform t = null;
+		foreach (string part in path.Split('/'))
 		{
-			Transform parent = go.transform.parent;
-			string name = go.name;
-			int index = int.Parse(parts[1]);
-			go = null;
-			for (int i = 0; i < parent.childCount && go == null; i++)
-				if (parent.GetChild(i).name == name && index-- == 0)
-					go = parent.GetChild(i).gameObject;
+			string[] name = part.Split('#');
+			t = t == null ? GameObject.Find(name[0])?.transform : t.Find(name[0]);
+			if (t == null)
+				return null;
+			if (name.Length > 1 && t.parent != null)
+			{
+				Transform parent = t.parent;
+				int index = int.Parse(name[1]);
+				t = null;
+				for (int i = 0; i < parent.childCount && t == null; i++)
+					if (parent.GetChild(i).name == name[0] && index-- == 0)
+						t = parent.GetChild(i);
+			}
 		}
-		if (go == null)
-			Console.WriteLine("not found: " + path);
-		return go;
+		return t?.gameObject;
 	}
 
 	// The world's part of the screen: each object a tap can hit there, by path.
@@ -91,7 +97,10 @@ public static class Program
 	{
 		GameObject go = Find(path);
 		if (go == null)
+		{
+			Console.WriteLine("not found: " + path);
 			return;
+		}
 		if (go.GetComponentInParent<UIPanel>() != null || go.GetComponent<UIWidget>() != null)
 		{
 			UICamera.Tap(go);
@@ -105,19 +114,26 @@ public static class Program
 		Frame();
 	}
 
+	// The path is the longest run of words that names an object; the method and its argument follow.
 	static void Send(string rest)
 	{
-		string[] words = rest.Split(' ', 3);
-		GameObject go = words.Length > 1 ? Find(words[0]) : null;
-		if (go == null)
+		string[] words = rest.Split(' ');
+		for (int n = words.Length - 1; n > 0; n--)
+		{
+			GameObject go = Find(string.Join(" ", words, 0, n));
+			if (go == null)
+				continue;
+			string arg = string.Join(" ", words, n + 1, words.Length - n - 1);
+			if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
+				go.SendMessage(words[n], number);
+			else if (arg.Length > 0)
+				go.SendMessage(words[n], arg);
+			else
+				go.SendMessage(words[n]);
+			Frame();
 			return;
-		if (words.Length > 2 && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
-			go.SendMessage(words[1], number);
-		else if (words.Length > 2)
-			go.SendMessage(words[1], words[2]);
-		else
-			go.SendMessage(words[1]);
-		Frame();
+		}
+		Console.WriteLine("not found: " + rest);
 	}
 
 	// Runs the loop in real time for the given seconds.

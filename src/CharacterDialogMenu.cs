@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 // Plays dialogs one at a time, entry by entry: each tap moves on; after the last entry the
-// dialog's callback runs and the next queued dialog starts.
+// dialog's callback runs and the next queued dialog starts. A skip first tells the dialog's onSkipped.
 public class CharacterDialogMenu : MenuScript
 {
 	public static CharacterDialogMenu Ref;
@@ -25,9 +25,11 @@ public class CharacterDialogMenu : MenuScript
 		transform.FindRecursive("SkipDialogButton").GetComponent<GpcBtn>().OnClickCallback = btn => SkipDialogButton();
 	}
 
-	public static void QueueDialog(ViewableItem dialog, Action onDone)
+	public static void QueueDialog(ViewableItem dialog, Action onDone, Action<CharacterDialogMenuData> onSkipped = null)
 	{
-		queue.Enqueue(new CharacterDialogMenuData(dialog, onDone));
+		CharacterDialogMenuData data = new CharacterDialogMenuData(dialog, onDone);
+		data.onSkipped = onSkipped;
+		queue.Enqueue(data);
 		if(current == null)
 			Ref.PlayNext();
 	}
@@ -66,8 +68,11 @@ public class CharacterDialogMenu : MenuScript
 
 	public void SkipDialogButton()
 	{
-		if(current != null)
-			Finish();
+		if(current == null)
+			return;
+		if(current.onSkipped != null)
+			current.onSkipped(current);
+		Finish();
 	}
 
 	void Finish()

@@ -3,12 +3,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-// A dialog being played: its entries, the one shown, and what runs when it ends.
+// A dialog being played: its entries, the one shown, and what runs when it ends or is skipped.
 public class CharacterDialogMenuData
 {
 	public List<ViewableItem> dialogEntries;
 	public int entryIdx;
 	public Action onDone;
+	public Action<CharacterDialogMenuData> onSkipped;
 
 	public ViewableItem currentEntry { get { return dialogEntries[entryIdx]; } }
 

@@ -42,6 +42,12 @@ public class DecorationScript : MonoBehaviour
 		ccs.state = ClickControllerScript.ClickStates.Idle;
 	}
 
+	// ParkSceneScript.UpdateEditPaths' message to a path tile laid by a touch: the paths go on from it.
+	void JustCreated()
+	{
+		PathNodesManager.Ref.Select(gameObject);
+	}
+
 	// ParkSceneScript.ConfirmEdit's message, sent before the layout takes the purchase.
 	void ConfirmButton()
 	{

@@ -1,9 +1,8 @@
 using System;
-using System.Net.NetworkInformation;
+using UnityEngine;
 
 /// <summary>
-/// The game's clock and connectivity. The network counts as off when the machine has none, or
-/// when GAME_OFFLINE=1 stands in for a device without one.
+/// The game's clock and connectivity: the device's network as the engine reports it.
 /// </summary>
 public class InternetChecker
 {
@@ -16,6 +15,6 @@ public class InternetChecker
 
 	public bool hasInternet
 	{
-		get { return Environment.GetEnvironmentVariable("GAME_OFFLINE") != "1" && NetworkInterface.GetIsNetworkAvailable(); }
+		get { return Application.internetReachability != NetworkReachability.NotReachable; }
 	}
 }

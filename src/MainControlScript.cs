@@ -63,9 +63,11 @@ public class MainControlScript : MonoBehaviour
 		QuestManager.nextTimeToUpdateRecurringQuestPool = new DateTime(long.Parse(Client.GetString("NextRecurringQuestTime", InternetChecker.dateTimeNow.Ticks.ToString())));
 	}
 
+	// A loaded park shows what depends on the level (the starter pack, Visit and AccountInfo
+	// buttons) as a level change would.
 	void Start()
 	{
-		UpdateHud(PlayerLevel);
+		UpdateHud(0);
 	}
 
 	void LateUpdate()

@@ -29,11 +29,14 @@ public class MenuScript : MonoBehaviour
 		GameInputClass.OnGetEscapeKeyUp -= OnGetEscapeKeyUp;
 	}
 
+	// The back key's close plays out over a moment; until then the menu still counts as open, so
+	// the park's own back-key handler (0.05 s later) sees a popup open and leaves its mode alone.
 	void OnGetEscapeKeyUp()
 	{
 		if (isOpen && closeOnGetEscapeKeyUp)
 		{
-			CloseButton();
+			closing = true;
+			this.InvokeGPC(0.1f, CloseButton);
 		}
 	}
 

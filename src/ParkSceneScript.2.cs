@@ -156,12 +156,12 @@ public partial class ParkSceneScript : MonoBehaviour
 			bool canAfford = false;
 			if(currencyType != MainControlScript.CurrencyTypes.EventCurrency){
 				canAfford = MainControlScript.Instance.CheckCurrency(cost, currencyType);
-				// A normal item priced at zero that is not redeemed is cancelled.
+				// A normal item priced at zero that is not redeemed is cancelled; canAfford is
+				// kept, so an in-app item can still go on below.
 				if(!free && cost == 0){
 					preventFadeIn = false;
 					CancelEditButton();
 					SetState(ParkSceneStates.Normal);
-					return;
 				}
 			}else {
 				canAfford = MainControlScript.Instance.CheckCurrency(cost, StoreMenuScript.Ref.LastBoughtDecor.data["Event Currency"]);

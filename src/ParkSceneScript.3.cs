@@ -337,6 +337,8 @@ public partial class ParkSceneScript : MonoBehaviour
 		}
 	}
 	
+	bool pathsTouchedWorld;
+
 	void FixedUpdate()
 	{
 		//update red highlights on selected deco
@@ -351,6 +353,12 @@ public partial class ParkSceneScript : MonoBehaviour
 		
 		if (this.parkState == ParkSceneStates.EditPaths)
 		{
+			// A touch on the ground lays or takes away a tile once, as it starts.
+			if (MainControlScript.Instance.TouchedWorld && !pathsTouchedWorld)
+			{
+				UpdateEditPaths();
+			}
+			pathsTouchedWorld = MainControlScript.Instance.TouchedWorld;
 		}
 		else if (this.parkState == ParkSceneStates.Edit)
 		{

@@ -41,9 +41,10 @@ public partial class ParkSceneTutorial : MonoBehaviour {
 
     internal bool Tutorial_initialParkComplete = false;
 
-    Transform[] pathPlacementIndicators;
-    Vector3[] pathPlacementLocations;
-    Vector3 pathPlacementNodeOffset;
+    Transform[] pathPlacementIndicators = new Transform[6];
+    Vector3[] pathPlacementLocations = new Vector3[6];
+    // A path step's marker floats this far over its tile's node.
+    Vector3 pathPlacementNodeOffset = Vector3.up * 0.5f;
 
     MainControlScript mainControl;
     ParkSceneScript park;
@@ -367,6 +368,8 @@ public partial class ParkSceneTutorial : MonoBehaviour {
 
                     park.btn_Inbox.SetActive(false);
                     park.btn_Inbox.SetActive(false);
+                    GPC_Class_Extenders.SetActive(GPC_Class_Extenders.FindRecursive(TaskInProgressMenu.Ref, "ButtonSpeedUp"), false);
+                    GPC_Class_Extenders.SetActive(GPC_Class_Extenders.FindRecursive(TaskInProgressMenu.Ref, "ButtonCompleteNow"), false);
 
                     GameObject topBar = allUi.FirstOrDefault((entry) => entry.name == "TopBar");
                     foreach (var btn in topBar.GetComponentsInChildren<GpcBtn>(true)) {

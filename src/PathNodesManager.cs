@@ -73,9 +73,14 @@ public class PathNodesManager : MonoBehaviour
 	void ArrowButton(GpcBtn btn)
 	{
 		Vector2 p = NextTo(directionalArrows.IndexOf(btn.gameObject));
-		GameObject tile = LayoutScript.Ref.CreateDecoration(PathId, LayoutScript.Ref.ParentOfAllPlaceableObjects.transform.TransformPoint(new Vector3(p.x, 0f, p.y)));
-		selected = LayoutScript.Ref.getDecoration(tile);
+		Select(LayoutScript.Ref.CreateDecoration(PathId, LayoutScript.Ref.ParentOfAllPlaceableObjects.transform.TransformPoint(new Vector3(p.x, 0f, p.y))));
 		MainControlScript.Save();
+	}
+
+	// The arrows go on from this tile.
+	public void Select(GameObject tile)
+	{
+		selected = LayoutScript.Ref.getDecoration(tile);
 		RefreshDirectionalArrows();
 	}
 }

@@ -146,7 +146,7 @@ public class ddCharacter : MonoBehaviour
 
 	public bool IsDoingTask()
 	{
-		return state == ddCharState.DoingTask || GetTask() != null;
+		return GetTask() != null;
 	}
 
 	public void SetModelActive(bool a)

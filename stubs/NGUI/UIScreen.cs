@@ -1,5 +1,6 @@
 // Stands in for the screen NGUI would draw: a text dump of the active UI, one line per enabled label (its
-// text) and sprite (its sprite name) on an active object, as "Root/Panel/Label: text", in hierarchy order.
+// text) and sprite (its sprite name) on an active object not scaled to nothing, as "Root/Panel/Label: text",
+// in hierarchy order.
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -7,7 +8,7 @@ using UnityEngine;
 public static class UIScreen {
 	public static string Dump() {
 		StringBuilder sb = new StringBuilder();
-		foreach (UIWidget w in Object.FindObjectsOfType<UIWidget>().Where(w => w.enabled && w.gameObject.activeInHierarchy).OrderBy(w => Order(w.transform), System.StringComparer.Ordinal)) {
+		foreach (UIWidget w in Object.FindObjectsOfType<UIWidget>().Where(w => w.enabled && w.gameObject.activeInHierarchy && w.transform.lossyScale.x != 0f && w.transform.lossyScale.y != 0f).OrderBy(w => Order(w.transform), System.StringComparer.Ordinal)) {
 			UILabel label = w as UILabel;
 			UISprite sprite = w as UISprite;
 			if (label != null)

@@ -1,10 +1,11 @@
 // Stands in for NGUI's UITweener, the base of its tweens: Play runs it over its duration in Update, forward
-// or reverse, linearly; at the end it disables itself and sends callWhenFinished to its object.
+// or reverse, linearly; at the end it disables itself and sends callWhenFinished to its eventReceiver.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour {
 	public float duration = 1f;
 	public int tweenGroup = 0;
+	public GameObject eventReceiver;
 	public string callWhenFinished;
 
 	float mFactor = 0f;
@@ -17,8 +18,8 @@ public abstract class UITweener : MonoBehaviour {
 		OnUpdate(mFactor);
 		if (finished) {
 			enabled = false;
-			if (!string.IsNullOrEmpty(callWhenFinished))
-				gameObject.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

@@ -37,7 +37,7 @@ public class FyberManager : MonoBehaviour {
 	}
 
 	public void PreloadVideoReward(string placement, Action<bool> onPreloaded) {
-		bool available = (bool)ServiceSettings.Ad(placement)["fill"];
+		bool available = ServiceSettings.Fills(placement);
 		Debug.Log("[fyber] preload " + placement + ": " + (available ? "available" : "not available"));
 		onPreloaded(available);
 	}

@@ -1,5 +1,5 @@
 // Stands in for the maker's ad mediation (waterfall over ad networks). No network here: a show answers the
-// callback at once with the fill, reward currency and amount the settings give for the placement.
+// callback at once with the fill, reward currency and amount the settings give for the placement; offline nothing fills.
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -21,7 +21,7 @@ namespace RGAdWaterfall {
 
 		static void Show(RGAdType adType, string placement, OnAdMediationProcessFinish callback) {
 			JsonNode ad = RGPlugins.ServiceSettings.Ad(placement);
-			RGAdMediationResult result = new RGAdMediationResult((bool)ad["fill"], placement, RGAdSDK.None, adType, (string)ad["currency"], (float)ad["amount"]);
+			RGAdMediationResult result = new RGAdMediationResult(RGPlugins.ServiceSettings.Fills(placement), placement, RGAdSDK.None, adType, (string)ad["currency"], (float)ad["amount"]);
 			Debug.Log("[ads] " + adType + " " + placement + ": " + (result.IsSuccess ? "shown, reward " + result.RewardAmount + " " + result.CurrencyName : "no fill"));
 			callback(result);
 		}

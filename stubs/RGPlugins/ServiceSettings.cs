@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using UnityEngine;
 
 namespace RGPlugins {
 	internal static class ServiceSettings {
@@ -21,6 +22,11 @@ namespace RGPlugins {
 		// The settings of an ad placement, or the "default" entry.
 		public static JsonNode Ad(string placement) {
 			return Get("ads")[placement] ?? Get("ads")["default"];
+		}
+
+		// Whether the placement fills: as its settings say, and never with the device offline.
+		public static bool Fills(string placement) {
+			return (bool)Ad(placement)["fill"] && Application.internetReachability != NetworkReachability.NotReachable;
 		}
 
 		// A string as it is, any other value as its JSON text.

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the static services: Debug (to standard output), PlayerPrefs (a JSON
-// file under persistentDataPath), Application (paths, scene loading, a blank PNG for CaptureScreenshot), Resources
+// file under persistentDataPath), Application (paths, the network, scene loading, a blank PNG for CaptureScreenshot), Resources
 // (text assets from the Resources folder beside the program, blank placeholders for art), Input (set by the host each
 // frame), Screen, SystemInfo, Random, the inspector attributes and enums, and the empty UnityEngine.UI namespace.
 using System;
@@ -59,6 +59,16 @@ namespace UnityEngine
 				var path = Path.GetFullPath(string.IsNullOrEmpty(dir) ? "./save" : dir);
 				Directory.CreateDirectory(path);
 				return path;
+			}
+		}
+		// The device's network: none with GAME_OFFLINE=1, there with GAME_OFFLINE=0, else the machine's.
+		public static NetworkReachability internetReachability
+		{
+			get
+			{
+				var offline = Environment.GetEnvironmentVariable("GAME_OFFLINE");
+				bool reachable = offline != "1" && (offline == "0" || System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable());
+				return reachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 			}
 		}
 		public static bool isPlaying => true;
@@ -238,6 +248,7 @@ namespace UnityEngine
 
 	public enum Space { World = 0, Self = 1 }
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 }
 
 // Empty, so that `using UnityEngine.UI;` compiles (the game's UI is NGUI).

@@ -28,7 +28,6 @@ public class AdsTests : IDisposable
 	public void Dispose()
 	{
 		Console.SetOut(console);
-		Environment.SetEnvironmentVariable("GAME_OFFLINE", null);
 		PluginsManager.isTestDeviceOn = testDevice;
 		AdsManager.Initialize();
 		MainControlScript.OnPlayerLevelUp = levelUpListeners;
@@ -49,6 +48,7 @@ public class AdsTests : IDisposable
 	public void VideoRewardAndOfferwallGrantTheirCurrencyAndSave()
 	{
 		AdsManager.Initialize();
+		new GameObject("RGMainMenuAdSDK").AddComponent<RGMainMenuAdSDK>();
 		Load(true, 3);
 		int soft = Main.PlayerSoftCurrency, hard = Main.PlayerHardCurrency;
 

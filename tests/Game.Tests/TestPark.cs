@@ -11,11 +11,13 @@ public static class TestPark
 	public static MainControlScript Main => MainControlScript.Instance;
 	public static ParkSceneScript Park => MainControlScript.parkSceneController;
 
-	// A new game: its own data folder (returned) and an empty engine.
+	// A new game: its own data folder (returned) and an empty engine, on a device with a network
+	// (a test of the offline device sets GAME_OFFLINE=1 itself).
 	public static string NewGame()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "GameTests_" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		Environment.SetEnvironmentVariable("GAME_OFFLINE", "0");
 		EngineLoop.Reset();
 		return dir;
 	}

@@ -9,6 +9,9 @@ using static TestPark;
 public class TutorialTests : IDisposable
 {
 	const string Steps = "GUI/Tutorial Camera/";
+	const string Center = "GUI/Camera/OtherNormalModeButtons/Anchor Center/";
+	const string Dialog = Center + "CharacterDialogMenu/Root/";
+	const string Grid = Center + "TimerSpeedUpMenu/Root/uiSpeedUpItems/Scroll/Grid/";
 
 	public TutorialTests()
 	{
@@ -22,8 +25,16 @@ public class TutorialTests : IDisposable
 
 	static void Tap(string path)
 	{
-		Program.Execute("tap " + path);
-		Frames(2);
+		Run("tap " + path);
+	}
+
+	static void Run(params string[] commands)
+	{
+		foreach (string command in commands)
+		{
+			Program.Execute(command);
+			Frames(2);
+		}
 	}
 
 	static bool Shown(string step)
@@ -40,6 +51,8 @@ public class TutorialTests : IDisposable
 		return opened;
 	}
 
+	// The taps of the tour as a player types them: the steps' buttons, the HUD's messages, the
+	// menus' buttons, the highlight and the path markers on the ground.
 	[Fact]
 	public void NewGameTourRunsStepByStepThenRestoresTheParkAndIsNotRepeated()
 	{
@@ -48,30 +61,55 @@ public class TutorialTests : IDisposable
 		Assert.False(ConcessionScript.clickable);
 		Assert.True(Shown("Initial1"));
 		Assert.False(Shown("Initial2"));
+		Assert.NotNull(GameObject.Find("beaver-dam-busters(Clone)"));
 
 		// Jase walks off from the cabin's door, where the three start; Willie and Phil are held.
 		Frames(20);
 		Tap("Willie");
 		Assert.True(CharacterDialogMenu.Ref.isOpen);
 		while (CharacterDialogMenu.Ref.isOpen)
-			Tap("GUI/Camera/OtherNormalModeButtons/Anchor Center/CharacterDialogMenu/Root/Next Button");
+			Tap(Dialog + "Next Button");
 		Assert.True(Shown("Initial2"));
 		Assert.Equal("Quest Button", ParkSceneTutorial.Ref.transform.Find("Tutorial_Initial2/Arrow Pointing").GetComponent<FollowTransform>().toFollow.name);
 		Tap("GUI/Camera/uiNormalMode/Anchor Bottom Left/Quest Button");
-		foreach (string step in "3 4 5 6 7 8 9 10 11 12 13 14a 14 15 16".Split(' '))
+		Tap(Steps + "Tutorial_Initial3/Button");
+		Assert.Null(GameObject.Find("beaver-dam-busters(Clone)"));
+		Assert.True(GameObject.Find("Willie").GetComponent<ddCharacter>().npcWalkScript.enabled);
+
+		// The second building: bought from the store the tour shows, placed on the highlight, its
+		// construction sped up with the item bought on the speed-up popup's first row.
+		Assert.True(Park.btn_Store.gameObject.activeSelf);
+		Run("send " + Center + "StoreMenu OpenMenu", "tap " + Center + "StoreMenu/Root/ItemsTab/" + ParkSceneTutorial.BuildingId2 + "/ButtonBuy",
+			"tap Layout/Placeables/Place Building Highlight(Clone)", "send Park ConfirmEditButton", "send Park CancelEditButton",
+			"tap Layout/Placeables/" + ParkSceneTutorial.BuildingId2 + "_1", "tap " + Center + "BuildingUpgradingMenu/Root/ButtonSpeedUp");
+		ConcessionData shop = Main.concessionDatas.Single(c => c.toolId == ParkSceneTutorial.BuildingId2);
+		Assert.Equal(new Vector3(32f, 0f, 26f), shop.sceneObject.transform.localPosition);
+		DateTime finish = (DateTime)shop.constructionFinishTime;
+		Run("tap " + Grid + "ItemTemplate#1/PurchaseButton", "send " + Center + "PurchaseConfirmMenu ConfirmButton", "tap " + Grid + "ItemTemplate#1/UseSpeedUp");
+		Assert.Equal(finish.AddMinutes(-0.25), (DateTime)shop.constructionFinishTime);
+		Assert.False(ConcessionScript.clickable);
+		Assert.False(PopupOpens());
+		foreach (string step in "13 14a 14".Split(' '))
 			Tap(Steps + "Tutorial_Initial" + step + "/Button");
 
-		// The path steps wait for a tile laid on each of theirs.
-		Assert.True(Shown("Paths1"));
-		Program.Execute("send Park EditButton");
-		Program.Execute("send Park PathsButton");
+		// Paths mode through the buttons the steps show; a skipped dialog is logged; a tile on each
+		// path step's marker.
+		Run("send Park EditButton", "send Park PathsButton");
+		Assert.Equal(ParkSceneScript.ParkSceneStates.EditPaths, Park.parkState);
+		StringWriter log = new StringWriter();
+		TextWriter stdout = Console.Out;
+		Console.SetOut(log);
+		Tap(Dialog + "SkipDialogButton");
+		Console.SetOut(stdout);
+		Assert.Contains("FTUE | Paths1_Dialog_Skipped;FTUE_1", log.ToString());
 		for (int i = 1; i <= 6; i++)
 		{
 			Assert.True(Shown("Paths" + i));
-			Tap("GUI/Camera/Path Arrows/Arrow East");
+			Tap("Path Placement Indicator(Clone)");
 		}
-		Program.Execute("send Park PathsButton");
-		Program.Execute("send Park EditButton");
+		Assert.Null(GameObject.Find("Path Placement Indicator(Clone)"));
+		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);
+		Tap(Dialog + "Next Button");
 		foreach (string step in "17 18 19 20".Split(' '))
 			Tap(Steps + "Tutorial_Initial" + step + "/Button");
 		Assert.Equal(MainControlScript.CamState.NoControl, Main.camState);
