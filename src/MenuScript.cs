@@ -36,7 +36,7 @@ public class MenuScript : MonoBehaviour
 		if (isOpen && closeOnGetEscapeKeyUp)
 		{
 			closing = true;
-			this.InvokeGPC(0.1f, CloseButton);
+			this.InvokeGPC(0.25f, CloseButton);
 		}
 	}
 

@@ -13,7 +13,8 @@ public static class Popup
 {
 	public static Func<string, bool> CanOpenPopupCallback;
 	public static string Answer;
-	static List<(Transform popup, Action<Transform> onClosed)> open = new List<(Transform, Action<Transform>)>();
+	// Each open popup and its onClosed.
+	static List<KeyValuePair<Transform, Action<Transform>>> open = new List<KeyValuePair<Transform, Action<Transform>>>();
 
 	public static void Open(string name, Action<Transform> onOpened, Action<Transform> onClosed)
 	{
@@ -27,7 +28,7 @@ public static class Popup
 			Debug.LogError("No popup named " + name);
 			return;
 		}
-		open.Add((popup.transform, onClosed));
+		open.Add(new KeyValuePair<Transform, Action<Transform>>(popup.transform, onClosed));
 		if (onOpened != null)
 		{
 			onOpened(popup.transform);
@@ -40,11 +41,11 @@ public static class Popup
 		{
 			return;
 		}
-		var top = open[open.Count - 1];
+		KeyValuePair<Transform, Action<Transform>> top = open[open.Count - 1];
 		open.RemoveAt(open.Count - 1);
-		if (top.onClosed != null)
+		if (top.Value != null)
 		{
-			top.onClosed(top.popup);
+			top.Value(top.Key);
 		}
 	}
 

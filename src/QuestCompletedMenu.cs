@@ -21,9 +21,9 @@ public class QuestCompletedMenu : MenuScript
 	{
 		List<string> rewards = new List<string>();
 		foreach(var currency in Rewards.CurrencyFields){
-			int amount = q.data[currency.field].Int();
+			int amount = q.data[currency.Key].Int();
 			if(amount > 0)
-				rewards.Add(amount + " " + ToolHelper.GetCurrencyName(amount, currency.type));
+				rewards.Add(amount + " " + ToolHelper.GetCurrencyName(amount, currency.Value));
 		}
 		List<ViewableItem> drops = GenericEditor.GetGroup("Group_Rewards_" + q.questID);
 		if(drops != null)

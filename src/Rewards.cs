@@ -15,12 +15,12 @@ public static class Rewards
 	const string dropGroupPrefix = "Group_Rewards_";
 
 	/// <summary>
-	/// The reward fields and the currency each grants.
+	/// The reward fields and the currency each grants, in this order.
 	/// </summary>
-	public static readonly (string field, MainControlScript.CurrencyTypes type)[] CurrencyFields = {
-		("XP Reward", MainControlScript.CurrencyTypes.XP),
-		("Soft Currency Reward", MainControlScript.CurrencyTypes.SoftCurrency),
-		("Hard Currency Reward", MainControlScript.CurrencyTypes.HardCurrency)
+	public static readonly Dictionary<string, MainControlScript.CurrencyTypes> CurrencyFields = new Dictionary<string, MainControlScript.CurrencyTypes> {
+		{ "XP Reward", MainControlScript.CurrencyTypes.XP },
+		{ "Soft Currency Reward", MainControlScript.CurrencyTypes.SoftCurrency },
+		{ "Hard Currency Reward", MainControlScript.CurrencyTypes.HardCurrency }
 	};
 
 	/// <summary>
@@ -33,7 +33,7 @@ public static class Rewards
 		List<SerializableSortedStrings> given = new List<SerializableSortedStrings>();
 		foreach (var currency in CurrencyFields)
 		{
-			GiveCurrency(item[currency.field + suffix].Int(), currency.type, given);
+			GiveCurrency(item[currency.Key + suffix].Int(), currency.Value, given);
 		}
 
 		List<ViewableItem> drops = GenericEditor.GetGroup(dropGroupPrefix + item.ID);

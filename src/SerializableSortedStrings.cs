@@ -11,8 +11,7 @@ public class SerializableSortedStrings
 	public List<SerializableStringEntry> Items { get; set; }
 
 	/// <summary>
-	/// When set, it is asked first for every value read; a null answer falls back to the stored
-	/// value (pricing logic uses this to override fields such as "OnSale").
+	/// Pricing override logic of the item; an item that has it shows only while "OnSale".
 	/// </summary>
 	public Func<string, string> overrideGetValue;
 
@@ -33,14 +32,6 @@ public class SerializableSortedStrings
 	{
 		get
 		{
-			if (overrideGetValue != null)
-			{
-				string value = overrideGetValue(key);
-				if (value != null)
-				{
-					return value;
-				}
-			}
 			int index = IndexOf(key);
 			return index >= 0 ? Items[index].Value : null;
 		}

@@ -185,6 +185,10 @@ public class AdsTests : IDisposable
 		Assert.False(Park.StarterPackAnimButton.activeSelf);
 		Main.AdjustXP(MainControlScript.XPForNextLevel(PluginsManager.GetVariableValue<int>("starter_pack_anim_unlock_level") - 1) - Main.PlayerXP);
 		Assert.True(Park.StarterPackAnimButton.activeSelf);
+		MainControlScript.Save();
+		Frames(1);
+		Restart(true, 3);
+		Assert.True(Park.StarterPackAnimButton.activeSelf);
 		int hard = Main.PlayerHardCurrency;
 
 		Park.SendMessage("OpenStarterPack");

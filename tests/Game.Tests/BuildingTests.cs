@@ -234,6 +234,12 @@ public class BuildingTests
 		Assert.Contains("Path Arrows/Arrow East", Screen());
 		TapUi(PathNodesManager.Ref.directionalArrowsRoot.transform, "Arrow East");
 		Assert.Equal(count + 1, paths());
+		// A touch on a tile takes it away, saved; the arrow lays one again.
+		Tap(GameObject.Find("path_5"));
+		Assert.Equal(count, paths());
+		Assert.DoesNotContain("path_5", Client.GetString("Decorations"));
+		TapUi(PathNodesManager.Ref.directionalArrowsRoot.transform, "Arrow East");
+		Assert.Equal(count + 1, paths());
 
 		Park.PathsButton();
 		Frames(1);

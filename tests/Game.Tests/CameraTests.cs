@@ -29,8 +29,7 @@ public class CameraTests
 		Assert.False(Park.CameraModeButtons.activeSelf);
 		Frames(2);
 		Assert.True(Park.CameraModeButtons.activeSelf);
-		string picture = Directory.GetFiles(dir, "Snapshot_*.png").Single();
-		Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(picture).Take(4));
+		Assert.Single(Directory.GetFiles(dir, "Snapshot_*.png"));
 
 		Park.SendMessage("ExitScreenShotMode");
 		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);

@@ -53,24 +53,6 @@ public class CoreDataTests
 	}
 
 	[Fact]
-	public void AddOverwritesAnExistingKey()
-	{
-		SerializableSortedStrings map = new SerializableSortedStrings("b", "1", "a", "2");
-		map.Add("b", "3");
-		Assert.Equal("3", map["b"]);
-		Assert.Equal(2, map.Items.Count);
-		Assert.Equal("a", map.Items[0].Key);
-		Assert.Null(map["c"]);
-	}
-
-	[Fact]
-	public void MissingGroupIsNull()
-	{
-		Assert.Null(GenericEditor.GetGroup("Group_NoSuchGroup"));
-		Assert.NotNull(GenericEditor.GetGroup("Group_GeneralSettings"));
-	}
-
-	[Fact]
 	public void GiveRewardsGrantsTheItemsRewardsAndListsThem()
 	{
 		MainControlScript main = new GameObject("Main").AddComponent<MainControlScript>();

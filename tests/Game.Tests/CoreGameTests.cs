@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J01, J02, J13, J21: the park scene built by the example's builders and run through the loop.
+// J01, J02, J13, J20, J21: the park scene built by the example's builders and run through the loop.
 public class CoreGameTests
 {
 	// The park's objects wake; the frames that follow start them.
@@ -93,14 +93,49 @@ public class CoreGameTests
 	}
 
 	[Fact]
-	public void BackKeyInEditModeGoesBackToNormal()
+	public void BackKeyInEditModeClosesAPopupElseGoesBackToNormal()
 	{
 		// The guided tour of a new game holds the back key until it is done.
 		Restart(true, 5);
 		Park.EditButton();
+		Park.SelectEditObject(GameObject.Find("deco_bench_1"));
+		Park.SellButton();
+		Assert.True(Park.SellMenu.isOpen);
+		Input.SetKeyDown("escape");
+		Frames(4);
+		Assert.False(Park.SellMenu.isOpen);
 		Assert.Equal(ParkSceneScript.ParkSceneStates.Edit, Park.parkState);
 		Input.SetKeyDown("escape");
-		Frames(2);
+		Frames(3);
 		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);
+	}
+
+	// J20: each HUD extra as its button sends it.
+	[Fact]
+	public void MainMenuButtonsOpenWhatTheyNameAndThePerfectIndicatorHidesItself()
+	{
+		Restart(true, 5);
+		Park.SendMessage("OpenMainMenuSlider");
+		Frames(1);
+		Assert.True(Park.MainMenuActiveButton.activeSelf);
+		Assert.Equal(Vector3.zero, Park.MainMenuSlider.transform.localPosition);
+		Park.SendMessage("OpenMainMenu");
+		Assert.True(UnityEngine.Object.FindObjectOfType<MainMenu>().isOpen);
+		Park.SendMessage("OpenUiAchievements");
+		Assert.True(UnityEngine.Object.FindObjectOfType<MainMenu>().achievementsMenu.isOpen);
+		Park.SendMessage("OpenAccountInfo");
+		Assert.True(RG_PopUp.Ref.window.activeSelf);
+		Park.gameObject.SendMessage("SetMusicVol", 0.3f);
+		Assert.Equal(0.3f, Park.Music.volume);
+
+		// The indicator grows over its tween, then hides itself 3 s after the tween's end.
+		Assert.Equal(Vector3.zero, Park.PerfectIndicatorTween.transform.localScale);
+		Park.SendMessage("ShowPerfectIndicator");
+		Frames(11);
+		Assert.Equal(Vector3.one, Park.PerfectIndicatorTween.transform.localScale);
+		Frames(29);
+		Assert.Equal(Vector3.one, Park.PerfectIndicatorTween.transform.localScale);
+		Frames(12);
+		Assert.Equal(Vector3.zero, Park.PerfectIndicatorTween.transform.localScale);
 	}
 }

@@ -104,12 +104,16 @@ public class QuestTests
 		Assert.StartsWith("A kitchen needs", CharacterDialogMenu.Ref.textLabel.text);
 		TapThroughDialog();
 
-		// A task and a kitchen finish two objectives; the berries are handed in from the quest menu.
-		CollectTask("char_jase");
+		// A kitchen finishes an objective, the berries are handed in from the quest menu, and Jase's
+		// task, collected, the last one: the follow-up is offered at once.
 		ConcessionScript.OnConstructionFinishedCallback(Building("bld_kitchen"));
 		QuestMenu.Ref.ViewQuest(kitchen);
 		Tap(QuestMenu.Ref, "Rows/obj_kitchen_berries/Submit Button");
 		Assert.Equal(0, Inventory.GetItemQuantity("item_berries"));
+		ddCharacter jase = UnityEngine.Object.FindObjectsOfType<ddCharacter>().First(c => c.data.ID == "char_jase");
+		UnityEngine.Object.FindObjectOfType<TasksMenuScript>().StartTask(jase, GenericEditor.GetItem("task-jase-atv"));
+		Frames(2);
+		Park.OnTaskCollected(Main.taskDatas.Single());
 		Assert.Equal(QuestState.completed, kitchen.state);
 		Assert.Equal("quest_cook", QuestManager.GetAvailableQuest("char_jase").questID);
 	}
