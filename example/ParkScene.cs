@@ -378,6 +378,7 @@ public static class ParkScene
 		park.SFX = new GameObject("SFX").AddComponent<AudioSource>();
 		park.BGs = new AudioClip[0];
 		park.Fireworks = new GameObject("Fireworks");
+		Add<UISprite>(park.Fireworks, "Sparks").spriteName = "fireworks";
 		ToggleGameObjectActive fireworksToggle = new GameObject("Fireworks Toggle").AddComponent<ToggleGameObjectActive>();
 		fireworksToggle.go = park.Fireworks;
 		fireworksToggle.startActive = false;

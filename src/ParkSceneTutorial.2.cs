@@ -5,9 +5,9 @@ using System.Linq;
 
 // The steps SetupTutorials starts, each run by Step as Tutorial_Initial1 and 2 run theirs. After the
 // quest button the initial sequence ends the beaver dam's part, has the player buy BuildingId2,
-// place it where the highlight shows and speed its construction up with the timerSpeedUpId item,
-// then open paths mode and lay a tile on each path step's marker; its other steps are cards with a
-// button. Each feature tour starts when the condition its name and the constants name holds.
+// place it where the highlight shows, confirm it and decline another, and speed its construction up
+// with the timerSpeedUpId item, then open paths mode and lay a tile on each path step's marker; its
+// other steps are cards with a button. Each feature tour starts when the condition its name and the constants name holds.
 public partial class ParkSceneTutorial : MonoBehaviour {
 
     IEnumerator Tutorial_Initial3() {
@@ -40,7 +40,7 @@ public partial class ParkSceneTutorial : MonoBehaviour {
                 park.OverrideCancelButtonColor = OverrideCancelEditButtonColor;
             },
             target: () => highlight.transform,
-            done: tut => Vector3.Distance(LayoutScript.Ref.consideringPurchase.sceneObject.transform.position, highlight.transform.position) < 1f,
+            done: tut => LayoutScript.Ref.consideringPurchase != null && Vector3.Distance(LayoutScript.Ref.consideringPurchase.sceneObject.transform.position, highlight.transform.position) < 1f,
             completed: tut => Destroy(highlight));
     }
 
