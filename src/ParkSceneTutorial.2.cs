@@ -7,7 +7,8 @@ using System.Linq;
 // quest button the initial sequence ends the beaver dam's part, has the player buy BuildingId2,
 // place it where the highlight shows, confirm it and decline another, and speed its construction up
 // with the timerSpeedUpId item, then open paths mode and lay a tile on each path step's marker; its
-// other steps are cards with a button. Each feature tour starts when the condition its name and the constants name holds.
+// other steps are cards with a button. Each feature tour starts when the condition its name and the
+// constants name holds.
 public partial class ParkSceneTutorial : MonoBehaviour {
 
     IEnumerator Tutorial_Initial3() {
