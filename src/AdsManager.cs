@@ -136,9 +136,11 @@ public class AdsManager {
     }
 
     private static void AdRewards(RGAdMediationResult result) {
-        // Throws on a currency name that is not an enum member; XP parses but falls to the default
-        // case and is not granted.
-        MainControlScript.CurrencyTypes currencyType = (MainControlScript.CurrencyTypes)System.Enum.Parse(typeof(MainControlScript.CurrencyTypes), result.CurrencyName, true);
+        // A missing name or one that is not an enum member falls to the default case, as XP does,
+        // and is not granted.
+        MainControlScript.CurrencyTypes currencyType;
+        if (!System.Enum.TryParse(result.CurrencyName, true, out currencyType))
+            currencyType = (MainControlScript.CurrencyTypes)(-1);
         switch (currencyType) {
         case MainControlScript.CurrencyTypes.HardCurrency:
             // The amount is truncated to an int.

@@ -228,7 +228,8 @@ public class CharacterTask_MoveAroundTownOnVehicle : MonoBehaviour
       var pos = UnityEngine.Random.insideUnitCircle.normalized * distance;
       node = npcWalkScript.AstarScript.GetClosestNode(Char.transform.position + new Vector3(pos.x, 0, pos.y));
     }
-    oldTarget = target;
+    // The next pick keeps its spread from this stop, where the visitor will then stand.
+    oldTarget = node.position;
     target = node.position;
     npcWalkScript.SetState(ParkWalkerScript.WalkerState.GoToBuilding, new SerializableSortedStrings(
       "Destination", target.Serialize(),

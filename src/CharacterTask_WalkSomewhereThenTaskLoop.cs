@@ -74,18 +74,9 @@ public class CharacterTask_WalkSomewhereThenTaskLoop : MonoBehaviour {
             new mr<Decoration, ConcessionScript>(decor, decor.sceneObject ? decor.sceneObject.GetComponent<ConcessionScript>() : null))
             .Where(a => a.decor.toolId == destinationID && (a.cd == null || !a.cd.concessionData.underConstruction)).Select(a=> a.decor).ToList(); //last parameter - if has concession, make sure it's done initial build
 
-        // The comparer returns a random sign on each call, so the order is shuffled rather than
-        // sorted, spreading visitors across matching decorations; it is not a consistent
-        // comparison, so the resulting order is arbitrary.
-        orderedDecList.Sort((Decoration x, Decoration y) => {
-            float r = UnityEngine.Random.value;
-            if (r < 0.33f)
-                return -1;
-            else if (r < 0.66f)
-                return 1;
-            else
-                return 0;
-        });
+        // Ordered by a random key drawn once per decoration, so the order is shuffled rather than
+        // sorted, spreading visitors across matching decorations.
+        orderedDecList = orderedDecList.OrderBy(decor => UnityEngine.Random.value).ToList();
 
         d = null;
         for (int decIdx = 0; decIdx < orderedDecList.Count; decIdx++) {
@@ -108,7 +99,7 @@ public class CharacterTask_WalkSomewhereThenTaskLoop : MonoBehaviour {
                 destinationTrans = attachList[UnityEngine.Random.Range(0, attachList.Count)];
                 // The "*" prefix makes the name stop matching "TaskLocation-" + attachPoint, so a
                 // second visitor cannot pick the same spot before this one arrives; it is stripped
-                // again on arrival.
+                // again on arrival or when the task ends.
                 if (destinationTrans.name != "TaskLocation-AttachPointsFull")
                     destinationTrans.name = ("*" + destinationTrans.name); //mark as destination
                              
@@ -156,16 +147,16 @@ public class CharacterTask_WalkSomewhereThenTaskLoop : MonoBehaviour {
         if (task == taskData) {
             //Destroy if character is no longer present OR destroyable by object being destroyed/removed.
             if (!destinationTrans || !destinationTrans.gameObject.activeSelf || !Char.modelActive || destinationTrans.name.Contains("AttachPointsFull")) {
-                if (animatedProp) {
+                if (animatedProp && destinationDec.sceneObject) {
                     Transform parent = destinationDec.sceneObject.transform;
                     Transform attachedObject = parent.FindRecursive(propToPlayAnimationOn);
-                    var animationClip = attachedObject.animation.GetClip(attachPointAnimationClipToPlay);
+                    var animationClip = attachedObject && attachedObject.animation ? attachedObject.animation.GetClip(attachPointAnimationClipToPlay) : null;
                     // Number of whole clip lengths the prop animation has run, at least 1; for
                     // example time 5.2 with length 2 gives 3, so the remaining wait is 6 - 5.2 =
                     // 0.8 seconds.
-                    var timesToPlay = Mathf.CeilToInt(attachedObject.animation[attachPointAnimationClipToPlay].time / animationClip.length);
+                    var timesToPlay = animationClip ? Mathf.CeilToInt(attachedObject.animation[attachPointAnimationClipToPlay].time / animationClip.length) : 1;
                     if (timesToPlay <= 1) timesToPlay = 1;
-                    // If the clip exists but is not playing, nothing is destroyed here and cleanup
+                    // If the clip is missing or not playing, nothing is destroyed here and cleanup
                     // waits for collection.
                     if (animationClip && attachedObject.animation.IsPlaying(attachPointAnimationClipToPlay)) {
                         Debug.LogError("Time: " + (attachedObject.animation[attachPointAnimationClipToPlay].time / timesToPlay)   + " Clip length: "+ animationClip.length + " Times: " + timesToPlay);
@@ -217,6 +208,8 @@ public class CharacterTask_WalkSomewhereThenTaskLoop : MonoBehaviour {
         // Restores the longer stuck timeout that Setup shortened to 0.5 seconds for the walk.
         npcWalkScript.AstarScript.maxTimeStuck = 5f;
         npcWalkScript.AstarScript.allowUpdateStuck = true;
+        if (destinationTrans)
+            destinationTrans.name = destinationTrans.name.Replace("*", string.Empty); //free a spot still marked as destination
 
         //Clean up animation
         if (destinationDec != null && destinationDec.sceneObject != null) {

@@ -77,7 +77,7 @@ public class ClickControllerScript : MonoBehaviour
     // before then.
     while (cam == null)
     {
-      if ((Camera.main.cullingMask & (1 << gameObject.layer)) != 0 && Camera.main.name != "NO")
+      if (Camera.main != null && (Camera.main.cullingMask & (1 << gameObject.layer)) != 0 && Camera.main.name != "NO")
       {
         cam = Camera.main;
       }

@@ -189,29 +189,29 @@ public class ConcessionMenuScript : MenuScript
       uiDropChances.SetActive(true);
       uiItemTemplate.SetActive(true);
 
-      // Only the first possible reward gets a row, so the list must hold at least one entry when
-      // the group exists.
-      var drop = Data[0];
-
-      Transform newDrop = uiItemTemplate.CopyNGUI();
-      newDrop.name = drop["Display Name"];
-      // Rows whose icon cannot be set are hidden but still recorded so they are destroyed later.
-      if (!newDrop.FindRecursive("Icon").SetIconKeepSizePreserveRatio(ToolHelper.GetIconPathWithName(drop)))
+      // A row for each possible reward.
+      foreach (var drop in Data)
       {
-        newDrop.SetActive(false);
-      }
-      else
-      {
-        string dropChance = drop["DropChance"];
-        // Pads the chance with leading spaces to at least three characters; for example, "5"
-        // becomes "  5".
-        for (; dropChance.Length < 3; dropChance = " " + dropChance) ;
+        Transform newDrop = uiItemTemplate.CopyNGUI();
+        newDrop.name = drop["Display Name"];
+        // Rows whose icon cannot be set are hidden but still recorded so they are destroyed later.
+        if (!newDrop.FindRecursive("Icon").SetIconKeepSizePreserveRatio(ToolHelper.GetIconPathWithName(drop)))
+        {
+          newDrop.SetActive(false);
+        }
+        else
+        {
+          string dropChance = drop["DropChance"];
+          // Pads the chance with leading spaces to at least three characters; for example, "5"
+          // becomes "  5".
+          for (; dropChance.Length < 3; dropChance = " " + dropChance) ;
 
-        newDrop.FindRecursive("Chance").SetText((uiItems.Count > 0 ? ", " : string.Empty) + dropChance + '%');
-      }
+          newDrop.FindRecursive("Chance").SetText((uiItems.Count > 0 ? ", " : string.Empty) + dropChance + '%');
+        }
 
-      ToolHelper.SetRarityIcon(newDrop.FindRecursive("RarityCircle"), drop);
-      uiItems.Add(newDrop);
+        ToolHelper.SetRarityIcon(newDrop.FindRecursive("RarityCircle"), drop);
+        uiItems.Add(newDrop);
+      }
 
       // The template is hidden again after copying so it never shows as a row.
       uiItemTemplate.SetActive(false);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -19,9 +20,8 @@ public class FriendManager
 
         if (!string.IsNullOrEmpty(tDateTime))
         {
-            // Stored as DateTime.ToString, so parsing depends on the current culture matching the
-            // one that wrote it.
-            mNextCollectTime = DateTime.Parse(tDateTime);
+            // Stored in the invariant culture, so a change of the device's locale still reads it.
+            mNextCollectTime = DateTime.Parse(tDateTime, CultureInfo.InvariantCulture);
         }
         else
         {
@@ -48,7 +48,7 @@ public class FriendManager
 
         if (!string.IsNullOrEmpty(tDateTime))
         {
-            mNextCollectTime = DateTime.Parse(tDateTime);
+            mNextCollectTime = DateTime.Parse(tDateTime, CultureInfo.InvariantCulture);
         }
         else
         {
@@ -92,8 +92,8 @@ public class FriendManager
             TimeSpan tWaitTime = TimeSpan.FromMinutes(Plugins.m.friends_city_reward_interval);
             mNextCollectTime = InternetChecker.dateTimeNow.Add(tWaitTime);
 
-            // Saved in the current culture's format, read back by DateTime.Parse.
-            FriendCollectionManager.TimeToSave = mNextCollectTime.ToString();
+            // Saved in the invariant culture's format, read back by DateTime.Parse.
+            FriendCollectionManager.TimeToSave = mNextCollectTime.ToString(CultureInfo.InvariantCulture);
             mTimesCollected = 0;
             FriendCollectionManager.QuantityToSave = mTimesCollected;
         }

@@ -327,8 +327,8 @@ public partial class ParkSceneScript : MonoBehaviour
 						{
 							d.sceneObject.SendMessage("LayoutDestroyObject", SendMessageOptions.DontRequireReceiver);
 							LayoutScript.Ref.destroyObject(d.sceneObject);
+							break;
 						}
-						break;
 					}
 				}
 
@@ -553,7 +553,7 @@ public partial class ParkSceneScript : MonoBehaviour
 	{
 		if (mSnapshot == null)
 		{
-			GameObject go = Camera.main.transform.FindChild("Screenshot Camera").gameObject;
+			Transform go = Camera.main.transform.FindChild("Screenshot Camera");
 			if (go != null)
 			{
 				mSnapshot = go.GetComponent<TakeSnapShot>();

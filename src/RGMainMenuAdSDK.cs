@@ -85,9 +85,8 @@ public class RGMainMenuAdSDK : MonoBehaviour
 
     
     /// <summary>
-    /// Shared by every placement shown from this class. Reward parsing is wrapped in a try, but the
-    /// Enum.Parse below is not, so a null or unknown currency name throws after the preload has
-    /// already been requested.
+    /// Shared by every placement shown from this class. A null or unknown currency name grants
+    /// nothing; the game is saved either way.
     /// </summary>
     public static void onExtAdSuccessEvent(RGAdWaterfall.RGAdMediationResult result) {
         if (result.IsSuccess) {
@@ -130,8 +129,11 @@ public class RGMainMenuAdSDK : MonoBehaviour
                                                   " SDK : " + result.SDKEnum.ToString() + " AdType : " + result.SDKAdType.ToString() + 
                                                   " CurrencyName : " + currencyName + " Amount : " + currencyAmount);
             
-            // Parsing ignores case, so "softcurrency" from the server matches SoftCurrency.
-            MainControlScript.CurrencyTypes currencyType = (MainControlScript.CurrencyTypes)System.Enum.Parse(typeof(MainControlScript.CurrencyTypes), currencyName, true);
+            // Parsing ignores case, so "softcurrency" from the server matches SoftCurrency; a
+            // missing or unknown name is not supported and falls to the default case.
+            MainControlScript.CurrencyTypes currencyType;
+            if (!System.Enum.TryParse(currencyName, true, out currencyType))
+                currencyType = (MainControlScript.CurrencyTypes)(-1);
             switch (currencyType) {
             case MainControlScript.CurrencyTypes.HardCurrency:
                 // Zero or negative amounts are skipped, so a failed parse never changes the

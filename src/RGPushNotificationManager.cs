@@ -53,9 +53,6 @@ public class RGPushNotificationManager {
     #region public call backs
     
     public static void OnRewardNotificationOpened(PushNotificationData data) {
-        // The message is reset on every open; AddReward appends to it, so a second open while a
-        // reward is still running rewrites the text.
-        userMsg = "Congratulations!!\nYou have rewarded ";
         RGPluginsLogs.Log("Reward Notification Opened Called, " + data);
         if (data != null)
             AdRewards(data);
@@ -86,6 +83,8 @@ public class RGPushNotificationManager {
             yield return new WaitForSeconds(2);
 
         RGPluginsLogs.Log("Start Adding Push Notification Reward");
+        // Each reward starts its own message, which AddReward appends to.
+        userMsg = "Congratulations!!\nYou have rewarded ";
 
         Dictionary<string,object> dict = Json.Deserialize(jsonString) as Dictionary<string, object>;
         if(dict != null) {
@@ -98,9 +97,10 @@ public class RGPushNotificationManager {
                         string itemName = Util.GetStringFromJson(rewardDict, "item", string.Empty);
                         string itemType = Util.GetStringFromJson(rewardDict, "type", string.Empty);
                         string itemQtyString = Util.GetStringFromJson(rewardDict, "qty", string.Empty);
-                        // int.Parse throws on an empty or non-numeric qty, which ends the
-                        // coroutine part way and leaves earlier items granted but unsaved.
-                        int itemQty = int.Parse(itemQtyString);
+                        // An empty or non-numeric qty skips the item.
+                        int itemQty;
+                        if (!int.TryParse(itemQtyString, out itemQty))
+                            continue;
                         RGPluginsLogs.Log("Json Data: Item: " + itemName + ", type: " + itemType + ", qty: " + itemQtyString);
 
                         // Without an item name only an "xp" type is granted; any other type is

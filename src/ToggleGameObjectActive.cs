@@ -19,6 +19,9 @@ public class ToggleGameObjectActive : MonoBehaviour
 	
 	public void ToggleActive()
 	{
+		if (go == null)
+			go = gameObject;
+
 		go.SetActive(!go.activeSelf);
 	}
 }

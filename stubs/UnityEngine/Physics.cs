@@ -16,21 +16,17 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5;
 		public float aspect => (float)Screen.width / Screen.height;
 
-		// The first enabled camera on an active object tagged "MainCamera", else the first enabled camera.
+		// The first enabled camera on an active object tagged "MainCamera", else null.
 		public static Camera main
 		{
 			get
 			{
-				Camera first = null;
 				foreach (var g in EngineLoop.objects)
 					if (g.activeInHierarchy)
 						foreach (var c in g.components)
-							if (c is Camera cam && cam.enabled)
-							{
-								if (g.tag == "MainCamera") return cam;
-								first ??= cam;
-							}
-				return first;
+							if (c is Camera cam && cam.enabled && g.tag == "MainCamera")
+								return cam;
+				return null;
 			}
 		}
 

@@ -129,7 +129,7 @@ public class AdsTests : IDisposable
 	}
 
 	[Fact]
-	public void BadRewardStringsGrantNothingAndUnknownCurrenciesThrow()
+	public void BadRewardStringsAndUnknownCurrenciesGrantNothing()
 	{
 		Load(true, 3);
 		int soft = Main.PlayerSoftCurrency, hard = Main.PlayerHardCurrency;
@@ -142,8 +142,10 @@ public class AdsTests : IDisposable
 		Assert.Equal(new[] { soft, hard }, new[] { Main.PlayerSoftCurrency, Main.PlayerHardCurrency });
 		Assert.DoesNotContain("[toast]", output.ToString());
 
-		Assert.Throws<ArgumentException>(() => RGMainMenuAdSDK.onExtAdSuccessEvent(
-			new RGAdMediationResult(true, AdsManager.SPEED_UP_TASK, RGAdSDK.None, RGAdType.VideoReward, "Gems", 3)));
+		RGMainMenuAdSDK.onExtAdSuccessEvent(new RGAdMediationResult(true, AdsManager.SPEED_UP_TASK, RGAdSDK.None, RGAdType.VideoReward, "Gems", 3));
+		RGMainMenuAdSDK.onExtAdSuccessEvent(new RGAdMediationResult(true, AdsManager.SPEED_UP_TASK, RGAdSDK.None, RGAdType.VideoReward, null, 3));
+		Assert.Contains("Currency :gems Not Supported", output.ToString());
+		Assert.Equal(new[] { soft, hard }, new[] { Main.PlayerSoftCurrency, Main.PlayerHardCurrency });
 		RGMainMenuAdSDK.onExtAdSuccessEvent(new RGAdMediationResult(true, AdsManager.SPEED_UP_TASK, RGAdSDK.None, RGAdType.VideoReward, "HardCurrency", 2.9f));
 		Assert.Equal(hard + 2, Main.PlayerHardCurrency);
 	}

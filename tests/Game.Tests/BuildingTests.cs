@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static TestPark;
@@ -141,10 +143,24 @@ public class BuildingTests
 	{
 		GameObject stand = Built("bld_icecream");
 		int soft = Soft;
-		Tap(stand);
+		// With a drop table of two entries, the menu shows a row for each.
+		var groups = (Dictionary<string, List<ViewableItem>>)typeof(GenericEditor).GetProperty("Groups", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		groups["Group_Rewards_bld_icecream"] = new List<ViewableItem> {
+			new ViewableItem(new SerializableSortedStrings("ID", "drop_a", "Item", "item_berries", "Amount", "1", "Drop Chance", "50")),
+			new ViewableItem(new SerializableSortedStrings("ID", "drop_b", "Item", "item_berries", "Amount", "2", "Drop Chance", "5")) };
+		try
+		{
+			Tap(stand);
+		}
+		finally
+		{
+			groups.Remove("Group_Rewards_bld_icecream");
+		}
 		Assert.Equal(soft, Soft);
 		Assert.True(Park.ConcessionMenu.isOpen);
 		Assert.Contains("ConcessionMenu/Root/TitleText: Ice Cream Stand", Screen());
+		Assert.Contains("DropChances/Grid/Wild Berries/Chance:  50%", Screen());
+		Assert.Contains("DropChances/Grid/Wild Berries/Chance: ,   5%", Screen());
 		Park.ConcessionMenu.CloseButton();
 
 		stand.GetComponent<ConcessionScript>().nextCollectTime.time = InternetChecker.dateTimeNow.AddSeconds(-1);

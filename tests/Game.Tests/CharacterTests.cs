@@ -65,6 +65,14 @@ public class CharacterTests
 		Assert.False(Jase.IsDoingTask());
 		Vector3 at = Jase.transform.position;
 		Assert.True(FramesUntil(() => Vector3.Distance(Jase.transform.position, at) > 1f));
+
+		// Finished and collected on the way: the spot taken for him is free again.
+		task = StartTask(Jase, "task-jase-bench");
+		Finish(task);
+		Park.OnTaskCollected(task);
+		Frames(2);
+		Assert.Null(Jase.transform.parent);
+		Assert.Equal(2, task.attachedToDecoration.sceneObject.GetComponentsInChildren<Transform>(true).Count(t => t.name == "TaskLocation-Sit"));
 	}
 
 	[Fact]

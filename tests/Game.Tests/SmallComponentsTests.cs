@@ -39,6 +39,12 @@ public class SmallComponentsTests
 		Assert.False(self.gameObject.activeSelf);
 		withTarget.ToggleActive();
 		Assert.True(target.activeSelf);
+
+		// An object that starts inactive has not run Start: the toggle still acts on itself.
+		ToggleGameObjectActive hidden = new GameObject("c").AddComponent<ToggleGameObjectActive>();
+		hidden.gameObject.SetActive(false);
+		hidden.ToggleActive();
+		Assert.True(hidden.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -89,6 +95,13 @@ public class SmallComponentsTests
 		Assert.True(box.size.z >= 0.025f);
 		Assert.Contains(underUi, ClickControllerScript.clickControls);
 		Assert.Equal(ClickControllerScript.ClickStates.Idle, underUi.state);
+
+		// No camera tagged as main: any camera that renders the layer.
+		EngineLoop.Reset();
+		Camera only = new GameObject("Only").AddComponent<Camera>();
+		ClickControllerScript loose = new GameObject("loose").AddComponent<ClickControllerScript>();
+		EngineLoop.Frame(0.1f);
+		Assert.Same(only, loose.cam);
 	}
 
 	[Fact]

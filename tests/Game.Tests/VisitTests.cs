@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -64,11 +65,22 @@ public class VisitTests
 		manager = FriendCollectionManager.GetFriendManager("friend_x");
 		Assert.Equal(2, manager.AmountCollected());
 
-		manager.Collect();
-		Assert.False(manager.CanCollect());
-		FriendCollectionManager.GiveRewards();
-		Assert.Equal(0, Client.GetInt("FriendManager_friend_x_CollectAmount"));
-		Assert.False(new FriendManager("friend_x").CanCollect());
+		// The wait is saved under one locale and read under another.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			manager.Collect();
+			Assert.False(manager.CanCollect());
+			FriendCollectionManager.GiveRewards();
+			Assert.Equal(0, Client.GetInt("FriendManager_friend_x_CollectAmount"));
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Assert.False(new FriendManager("friend_x").CanCollect());
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 		Restart(true, 5);
 		Assert.False(FriendCollectionManager.GetFriendManager("friend_x").CanCollect());
 
