@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J15 ads, J16 push rewards, J17 the starter pack: the park built by the example's builders.
+// Ads, push rewards, the starter pack: the park built by the example's builders.
 public class AdsTests : IDisposable
 {
 	readonly StringWriter output = new StringWriter();

@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J03 buying and placing, J04 construction, J05 collecting, J06 building menus, J08 edit mode,
-// J09 paths mode, in the park scene of the start on a new game.
+// Buying and placing, construction, collecting, building menus, edit mode,
+// paths mode, in the park scene of the start on a new game.
 public class BuildingTests
 {
 	public BuildingTests()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J18 camera (screenshot) mode, J19 the close-up on a character: the park built by the example's builders.
+// Camera (screenshot) mode, the close-up on a character: the park built by the example's builders.
 public class CameraTests
 {
 	readonly string dir = NewGame();

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J10 characters and their task behaviours, J11 tasks started, finished and collected, in the
+// Characters and their task behaviours, tasks started, finished and collected, in the
 // park scene of the start on a new game (Jase's Cabin with Jase, Willie and Phil; a bench).
 public class CharacterTests
 {

@@ -4,7 +4,8 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J01, J02, J13, J20, J21: the park scene built by the example's builders and run through the loop.
+// Starting, saving and reloading, XP and level up, the main menu and HUD extras, the back key:
+// the park scene built by the example's builders and run through the loop.
 public class CoreGameTests
 {
 	// The park's objects wake; the frames that follow start them.
@@ -110,7 +111,7 @@ public class CoreGameTests
 		Assert.Equal(ParkSceneScript.ParkSceneStates.Normal, Park.parkState);
 	}
 
-	// J20: each HUD extra as its button sends it.
+	// Each HUD extra as its button sends it.
 	[Fact]
 	public void MainMenuButtonsOpenWhatTheyNameAndThePerfectIndicatorHidesItself()
 	{

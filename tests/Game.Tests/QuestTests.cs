@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J12: quests offered by the characters, accepted, advanced by the game's events and completed.
+// Quests offered by the characters, accepted, advanced by the game's events and completed.
 public class QuestTests
 {
 	const string KitchenQuest = ParkSceneTutorial.KitchenTutQuestTrigger;

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J24: the small components, run through the engine stand-in's loop.
+// The small components, run through the engine stand-in's loop.
 public class SmallComponentsTests
 {
 	public SmallComponentsTests() { EngineLoop.Reset(); }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J07 speed-ups (items, video, complete now) and J23 crafting, in the park scene of the start.
+// Speed-ups (items, video, complete now) and crafting, in the park scene of the start.
 public class SpeedUpTests
 {
 	const string QuickSpeedUp = "666c5f44-2b4a-4162-84c1-76e94960fa60"; // 0.25 minutes, 2 coins

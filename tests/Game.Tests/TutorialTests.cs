@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J22: the guided tour of a new game, its lock-down and the feature tours.
+// The guided tour of a new game, its lock-down and the feature tours.
 public class TutorialTests : IDisposable
 {
 	const string Steps = "GUI/Tutorial Camera/";

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestPark;
 
-// J14: visiting a city from the friends menu, and the collection rules of FriendManager and
+// Visiting a city from the friends menu, and the collection rules of FriendManager and
 // FriendCollectionManager.
 public class VisitTests
 {
