@@ -71,8 +71,8 @@ public class CharacterTask_WalkSomewhereThenTaskLoop : MonoBehaviour {
         Decoration d;
 
         var orderedDecList = MainControlScript.Instance.decorations.Select(decor =>
-            new mr<Decoration, ConcessionScript>(decor, decor.sceneObject ? decor.sceneObject.GetComponent<ConcessionScript>() : null))
-            .Where(a => a.decor.toolId == destinationID && (a.cd == null || !a.cd.concessionData.underConstruction)).Select(a=> a.decor).ToList(); //last parameter - if has concession, make sure it's done initial build
+            new { decor, concession = decor.sceneObject ? decor.sceneObject.GetComponent<ConcessionScript>() : null })
+            .Where(a => a.decor.toolId == destinationID && (a.concession == null || !a.concession.concessionData.underConstruction)).Select(a=> a.decor).ToList(); //last parameter - if has concession, make sure it's done initial build
 
         // Ordered by a random key drawn once per decoration, so the order is shuffled rather than
         // sorted, spreading visitors across matching decorations.
