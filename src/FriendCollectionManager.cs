@@ -52,31 +52,30 @@ public class FriendCollectionManager
     }
 
     private static void SaveData() {
-        string tTextToSen1 = "FriendsCity";
-        string tTextToSen2 = string.Empty;
+        string tCityLabel = "FriendsCity";
+        string tFriendID = string.Empty;
         // The two named levels are logged under fixed labels; any other ID is logged as a friend
         // city.
         if (IDToSave == Plugins.m.name_mavis_level)
         {
-            tTextToSen1 = "Willie";
+            tCityLabel = "Willie";
         }
         else if (IDToSave == Plugins.m.name_drac_level)
         {
-            tTextToSen1 = "Phil";
+            tCityLabel = "Phil";
 
         }
         else
         {
-            tTextToSen2 = IDToSave;
+            tFriendID = IDToSave;
         }
-        string tTextToSen3 = "Friends_RewardCollected";
-        string tTextToSen4 = tTextToSen1 + ";" + IDToSave + ";;;;;;;" + MainControlScript.Instance.GetCurrency (MainControlScript.CurrencyTypes.XP) + ";" + MainControlScript.Instance.PlayerLevel + ";Source";
-        int tInt3 = (int)FriendCollectionManager.RewardType;
-        string tTextToSen5 = string.Empty + tInt3;
-        string tTextToSen6 = FriendCollectionManager.AmountToReward.ToString();
-        string tTextToSen7 = MainControlScript.Instance.GetCurrency (FriendCollectionManager.RewardType).ToString();
-        Debug.Log ("RGA : " + tTextToSen3 + " -> " + tTextToSen4 + " " + tTextToSen5 + " " + tTextToSen6 + " " + tTextToSen7);
-        PluginsManager.SendAnalyticsEvent (tTextToSen3, tTextToSen4, tTextToSen5, tTextToSen6, tTextToSen7);
+        string tEventName = "Friends_RewardCollected";
+        string tEventData = tCityLabel + ";" + IDToSave + ";;;;;;;" + MainControlScript.Instance.GetCurrency (MainControlScript.CurrencyTypes.XP) + ";" + MainControlScript.Instance.PlayerLevel + ";Source";
+        string tCurrencyType = string.Empty + (int)FriendCollectionManager.RewardType;
+        string tAmount = FriendCollectionManager.AmountToReward.ToString();
+        string tBalance = MainControlScript.Instance.GetCurrency (FriendCollectionManager.RewardType).ToString();
+        Debug.Log ("RGA : " + tEventName + " -> " + tEventData + " " + tCurrencyType + " " + tAmount + " " + tBalance);
+        PluginsManager.SendAnalyticsEvent (tEventName, tEventData, tCurrencyType, tAmount, tBalance);
 
         Client.SetInt("FriendManager_" + IDToSave + "_CollectAmount", FriendCollectionManager.QuantityToSave);
         // A count that reached the limit is stored as 0, so the wait is then enforced only by the
