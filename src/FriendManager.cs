@@ -72,12 +72,12 @@ public class FriendManager
 
     public void Collect()
     {
-        string tTextToSen1 = mID;
-        string tTextToSen2 = string.Empty;
+        string tCityLabel = mID;
+        string tFriendID = string.Empty;
         if (mID != Plugins.m.name_drac_level && mID != Plugins.m.name_mavis_level)
         {
-            tTextToSen1 = "FriendCity";
-            tTextToSen2 = mID;
+            tCityLabel = "FriendCity";
+            tFriendID = mID;
         }
 
         // Reaching the limit starts the wait and resets the count; the pending time is written
