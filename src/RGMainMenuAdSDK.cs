@@ -147,10 +147,10 @@ public class RGMainMenuAdSDK : MonoBehaviour
                     RGPlugins.Utilities.RGPluginsLogs.Log("RGMainMenuAdSDK : Currency :" + currencyName + " Amount : " + currencyAmount 
                                                           + "Updated in Game !!");
 
-                    // The "3" and "1" slots tag which currency the analytics event is for; the
+                    // The currency type's slot tags which currency the analytics event is for; the
                     // final argument is the balance after the grant.
                     Plugins.m.sendStoreRGA("Ad_Reward", "WatchVideo;;;;;;;;" + MainControlScript.Instance.GetCurrency(MainControlScript.CurrencyTypes.XP) + 
-                        ";" + MainControlScript.Instance.PlayerLevel + ";Source", 3.ToString(), currencyAmount.ToString(), 
+                        ";" + MainControlScript.Instance.PlayerLevel + ";Source", ((int)MainControlScript.CurrencyTypes.HardCurrency).ToString(), currencyAmount.ToString(), 
                         MainControlScript.Instance.GetCurrency(MainControlScript.CurrencyTypes.HardCurrency).ToString());
                 }
                 
@@ -164,7 +164,7 @@ public class RGMainMenuAdSDK : MonoBehaviour
                                                           + "Updated in Game !!");
 
                     Plugins.m.sendStoreRGA("Ad_Reward", "WatchVideo;;;;;;;;" + MainControlScript.Instance.GetCurrency(MainControlScript.CurrencyTypes.XP) + 
-                        ";" + MainControlScript.Instance.PlayerLevel + ";Source", 1.ToString(), currencyAmount.ToString(), 
+                        ";" + MainControlScript.Instance.PlayerLevel + ";Source", ((int)MainControlScript.CurrencyTypes.SoftCurrency).ToString(), currencyAmount.ToString(), 
                         MainControlScript.Instance.GetCurrency(MainControlScript.CurrencyTypes.SoftCurrency).ToString());
                 }
                 
