@@ -273,7 +273,7 @@ public static class QuestManager{
 		ViewableItem randomQuest = possibleQuests[ 0];
 
 		if(debug) Debug.Log(string.Format( Time.realtimeSinceStartup + "\t[QuestManager.UpdateRecurringQuestPool] adding random quest for '{0}' '{1}'\nAll possible quests: {2}\n{3}\n", chosenChar.name, randomQuest, possibleQuests.Count, GameUtil.CombineStrings("\n", possibleQuests.Select(entry => {
-			return new pv<ViewableItem, Quest>(entry, MainControlScript.Instance.quests.FirstOrDefault(q => q.questID == entry.ID));
+			return new { entry, quest = MainControlScript.Instance.quests.FirstOrDefault(q => q.questID == entry.ID) };
 		}).Select(a => string.Format("{0, -10} {1, 10} {2}", a.entry["Display Name"], "Last completed: ", a.quest ? a.quest.timeCompleted.ToString() : "never")).ToArray())));
 
 		Quest newQuest = new Quest(chosenChar.data.ID, randomQuest.ID);
