@@ -230,7 +230,7 @@ public partial class ParkSceneScript : MonoBehaviour
 				dummyDecorationToCheckForRedHighlight = new Decoration();			
 				dummyDecorationToCheckForRedHighlight.toolData = new DecorationInfo();
 				
-				dummyDecorationToCheckForRedHighlight.sceneObject = (GameObject)(new GameObject("_dummyDecorationToCheckForRedHighlight"));
+				dummyDecorationToCheckForRedHighlight.sceneObject = new GameObject("_dummyDecorationToCheckForRedHighlight");
 				dummyDecorationToCheckForRedHighlight.sceneObject.transform.parent = LayoutScript.Ref.ParentOfAllPlaceableObjects.transform;
 			}
 			
@@ -639,11 +639,10 @@ public partial class ParkSceneScript : MonoBehaviour
 		Transform cam = MainControlScript.Instance.CameraToDrag.transform;
 		Vector3 desiredCamPos = oldCamPos;
 		
-		ddCharacter ddChar_wrapped = ddChar;
 		NpcCameraSetting camSetting = npcCamSettings[0];
 		foreach (NpcCameraSetting npcSett in npcCamSettings)
 		{
-			if (npcSett.name == ddChar_wrapped.data["Display Name"])
+			if (npcSett.name == ddChar.data["Display Name"])
 			{
 				camSetting = npcSett;
 				break;
