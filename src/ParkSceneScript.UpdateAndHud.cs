@@ -481,8 +481,8 @@ public partial class ParkSceneScript : MonoBehaviour
 
 			if (bTweenRepeate == true)
 			{
-				var prevFrameRealTime = Time.realtimeSinceStartup - prevTime;
-				if (prevFrameRealTime >= TweenRepeateIntervalSec)
+				var elapsed = Time.realtimeSinceStartup - prevTime;
+				if (elapsed >= TweenRepeateIntervalSec)
 				{
 					prevTime = Time.realtimeSinceStartup;
 					bTweenRepeate = false;
@@ -553,10 +553,10 @@ public partial class ParkSceneScript : MonoBehaviour
 	{
 		if (mSnapshot == null)
 		{
-			Transform go = Camera.main.transform.FindChild("Screenshot Camera");
-			if (go != null)
+			Transform screenshotCamera = Camera.main.transform.FindChild("Screenshot Camera");
+			if (screenshotCamera != null)
 			{
-				mSnapshot = go.GetComponent<TakeSnapShot>();
+				mSnapshot = screenshotCamera.GetComponent<TakeSnapShot>();
 			}
 		}
 		
@@ -653,8 +653,8 @@ public partial class ParkSceneScript : MonoBehaviour
 		transitionTime = camSetting.transitionTime;
 
 		ConcessionScript[] concessionScripts = UnityEngine.Object.FindObjectsOfType<ConcessionScript>();
-		foreach (ConcessionScript convo in concessionScripts) {
-			convo.indicatorRoot.SetActive(true);
+		foreach (ConcessionScript kiosk in concessionScripts) {
+			kiosk.indicatorRoot.SetActive(true);
 		}
 
 		//function to handle transitioning the character back to normal state
