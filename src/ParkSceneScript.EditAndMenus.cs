@@ -613,7 +613,7 @@ public partial class ParkSceneScript : MonoBehaviour
 				// The ray is pushed out past the character by sphereDist and reversed, so each
 				// cast runs from behind the character back toward the camera and hits whatever
 				// stands between them.
-				Ray r = ((Camera) cam.camera).ViewportPointToRay(positions[i]);
+				Ray r = cam.camera.ViewportPointToRay(positions[i]);
 				r.origin += r.direction * sphereDist;
 				r.direction = -r.direction;
 				
