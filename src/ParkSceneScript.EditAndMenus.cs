@@ -600,8 +600,8 @@ public partial class ParkSceneScript : MonoBehaviour
 
 			// Bit mask of the "Obstacles" and "Default" layers; the & 31 keeps the shift inside
 			// 0..31 for the second layer.
-			int layer = 1 << LayerMask.NameToLayer("Obstacles");
-			layer += 1 << (LayerMask.NameToLayer("Default") & 31);
+			int layerMask = 1 << LayerMask.NameToLayer("Obstacles");
+			layerMask += 1 << (LayerMask.NameToLayer("Default") & 31);
 			// One unit beyond the camera-to-character distance, so the reversed rays start behind
 			// the character and the overlap sphere around the camera reaches past it.
 			float sphereDist = Vector3.Distance(cam.position, ddChar.transform.position) + 1;
@@ -637,7 +637,7 @@ public partial class ParkSceneScript : MonoBehaviour
 				// Each sphere cast only reaches 10 units back from its start, so anything further
 				// along the ray than that stays visible.
 				float rayDist = 10;
-				if(Physics.SphereCast(r, 0.25f, out hit, rayDist, layer))
+				if(Physics.SphereCast(r, 0.25f, out hit, rayDist, layerMask))
 				{
 					GameObject obj = hit.transform.gameObject;
 					// skip if already hidden
@@ -651,7 +651,7 @@ public partial class ParkSceneScript : MonoBehaviour
 			}
 
 			// check also sphere around the camera.
-			Collider[] overlaps = Physics.OverlapSphere(cam.position, sphereDist, layer);
+			Collider[] overlaps = Physics.OverlapSphere(cam.position, sphereDist, layerMask);
 			if (overlaps != null && overlaps.Length > 0) {
 				foreach (Collider coll in overlaps) {
 					// disable renderers of all gameObjects
