@@ -407,12 +407,6 @@ MenuRootsToCheck.Add( this.mainMenu.menuRoot );
 
 IEnumerator PrecacheToolData()
 {
-System.DateTime startTime = InternetChecker.dateTimeNow;
-System.DateTime startBatchLoadTime = InternetChecker.dateTimeNow;
-int timeSliceMS = 5;
-
-startBatchLoadTime = InternetChecker.dateTimeNow;
-
 Rewards.GetLocationsItemCanBeDropped("f9bcaedc-47f0-4853-8188-1b44fc82cb56");
 
 yield break;
