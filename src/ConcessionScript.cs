@@ -114,8 +114,8 @@ public class ConcessionScript : MonoBehaviour {
             }
             else
             {
-                List<ViewableItem> ddg = GenericEditor.GetGroup("Group_Rewards_" + data.ID);
-                if (ddg != null)
+                List<ViewableItem> rewardsGroup = GenericEditor.GetGroup("Group_Rewards_" + data.ID);
+                if (rewardsGroup != null)
                 {
                     validCollectionBuilding = true;
                 }
@@ -837,10 +837,10 @@ public class ConcessionScript : MonoBehaviour {
                                         List<ViewableItem> ddCat = GenericEditor.GetGroup("Group_MiniGames");
                                         if (ddCat != null)
                                         {
-                                            ViewableItem mygameType = ddCat.FirstOrDefault(a => a["Mini Game Type"] == data["Building Type"]);
-                                            if (mygameType)
+                                            ViewableItem miniGame = ddCat.FirstOrDefault(a => a["Mini Game Type"] == data["Building Type"]);
+                                            if (miniGame)
                                             {
-                                                LoadMiniGameMenu.Ref.OpenMenu(mygameType);
+                                                LoadMiniGameMenu.Ref.OpenMenu(miniGame);
                                             }
                                         }
                                     }
