@@ -454,7 +454,7 @@ public class ConcessionScript : MonoBehaviour {
             targetIndicator = UiToShow;
         }
 
-        ((Component)uiIndicators.parent).animation.enabled = shouldPlayUIIndicatorBounceAnimation;
+        uiIndicators.parent.animation.enabled = shouldPlayUIIndicatorBounceAnimation;
 
         bool haveActiveIndicators = false;
 
@@ -1276,7 +1276,7 @@ public class ConcessionScript : MonoBehaviour {
         GameUtil.SetChildrenActive(transform, true);
         // The grid guide is a child too, so it is hidden again right after SetChildrenActive turns
         // every child on.
-        GPC_Class_Extenders.SetActive(transform.FindChild("Grid Placement Guide(Clone)"), false);
+        transform.FindChild("Grid Placement Guide(Clone)").SetActive(false);
         ddBuilding ddb = GetComponent<ddBuilding>();
         if (!string.IsNullOrEmpty(data["Character"]))
         {
