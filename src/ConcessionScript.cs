@@ -185,7 +185,6 @@ public class ConcessionScript : MonoBehaviour {
             // A level of zero or below means a brand-new purchase. The construction timer is set,
             // the layout switches to moving it, and one redeemable copy is consumed if any exist.
             concessionData.level = 1;
-            concessionData.level = 1;
             awaitingPurchaseConfirmation = true;
             concessionData.constructionFinishTime = new DateTimeWrapper(InternetChecker.dateTimeNow.AddMinutes(data["Minutes to Complete"].Float()));
             LayoutScript.Ref.moveObject(gameObject);
