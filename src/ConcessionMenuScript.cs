@@ -16,7 +16,7 @@ public class ConcessionMenuScript : MenuScript
 
   void Awake()
   {
-    TitleText = OBMELIA_NGUI_Extender.label(transform.FindRecursive("TitleText"));
+    TitleText = transform.FindRecursive("TitleText").label();
     uiDropChances = transform.FindRecursive("DropChances");
     uiItemTemplate = transform.FindRecursive("Item Drop Template");
 
@@ -53,9 +53,7 @@ public class ConcessionMenuScript : MenuScript
     foreach (GameObject go in MainControlScript.parkSceneController.MenuRootsToCheck)
     {
       // If any other menu is already showing, this one stays hidden instead of opening on top.
-      bool isMenu = go != menuRoot;
-
-      if (isMenu && go.activeInHierarchy)
+      if (go != menuRoot && go.activeInHierarchy)
       {
         menuRoot.SetActive(false);
         return;
