@@ -413,8 +413,8 @@ public class TimerSpeedUpMenu : MenuScript
 													// times the percent. Example: 125 minutes left at 50
 													// gives 62 minutes taken off.
 													var time = timersToSpeedUp[i].time.Ticks - InternetChecker.dateTimeNow.Ticks;
-													var hourToSubtract = time/TimeSpan.TicksPerMinute;
-													float minutesToSubtract = hourToSubtract * speedupToUse["Speed Up Minutes"].Float() / 100;
+													var minutesLeft = time/TimeSpan.TicksPerMinute;
+													float minutesToSubtract = minutesLeft * speedupToUse["Speed Up Minutes"].Float() / 100;
 													
 													timersToSpeedUp[i].SubtractMinutes(minutesToSubtract);
 													// OnSpeedupUsed is defined at OpenMenu() and can be null
