@@ -42,13 +42,13 @@ public class ClickControllerScript : MonoBehaviour
         BoxCollider newCollider = (BoxCollider)collide;
         collide.isTrigger = true;
 
-        Vector3 colliderExtents = newCollider.size;
+        Vector3 colliderSize = newCollider.size;
         // A new BoxCollider on a flat object can have near-zero depth; a minimum depth of 0.025
         // keeps it usable as a click target.
-        if (colliderExtents.z < 0.025f)
+        if (colliderSize.z < 0.025f)
         {
-          colliderExtents.z = 0.025f;
-          newCollider.size = colliderExtents;
+          colliderSize.z = 0.025f;
+          newCollider.size = colliderSize;
         }
       }
     }
