@@ -5,7 +5,7 @@ public class ScreenshotCapture : MonoBehaviour {
     public int ImageScale = 1;
 
     public string imageName = "Capture";
-    int x = 0;
+    int captureIndex = 0;
 
     void Start () {
             
@@ -17,8 +17,8 @@ public class ScreenshotCapture : MonoBehaviour {
 
             // Writes to a fixed Windows folder, which must already exist; the counter restarts at
             // 0 each run and overwrites earlier captures.
-            Application.CaptureScreenshot("C:/Screenshots/" + imageName + x + ".png" , ImageScale);
-            x++;
+            Application.CaptureScreenshot("C:/Screenshots/" + imageName + captureIndex + ".png" , ImageScale);
+            captureIndex++;
         }
     }
 
