@@ -456,15 +456,15 @@ public partial class ParkSceneScript : MonoBehaviour
 		if( !AdsManager.IsDeviceCapableToShowAds() || Plugins.m.enable_offerwall_dropdown==0)
 		{	
 			MainMenuSlider.HideMainMenuElement("Offerwall", true);
-			GPC_Class_Extenders.SetActive(btn_OfferWall, false);
+			btn_OfferWall.SetActive(false);
 		}
 		// The video button is shown first and only hidden again when ads, a video ad or the
 		// dropdown setting is missing.
-		GPC_Class_Extenders.SetActive(btn_Video, true);
+		btn_Video.SetActive(true);
 		MainMenuSlider.HideMainMenuElement("Video Reward", false);
 		if(!AdsManager.IsDeviceCapableToShowAds() || !RGMainMenuAdSDK.isVideoAdAvail || Plugins.m.enable_video_reward_dropdown==0)
 		{
-			GPC_Class_Extenders.SetActive(btn_Video, false);
+			btn_Video.SetActive(false);
 			MainMenuSlider.HideMainMenuElement("Video Reward", true);
 		}
 		MainMenuSlider.AdjustScalesAndPositions();
@@ -555,7 +555,7 @@ public partial class ParkSceneScript : MonoBehaviour
 		// hide indicator during character zoom in
 		ConcessionScript[] kiosks = FindObjectsOfType<ConcessionScript>();
 		foreach (ConcessionScript kiosk in kiosks) {
-			GPC_Class_Extenders.SetActive(kiosk.indicatorRoot, false);
+			kiosk.indicatorRoot.SetActive(false);
 		}
 
 		System.Action finalizeZoom = delegate {
@@ -673,7 +673,7 @@ public partial class ParkSceneScript : MonoBehaviour
 			float smooth = 0;
 			float time = 0;
 			float timeStart = 0;
-			GPC_Class_Extenders.InvokeRepeatingGPC(this, timeStart, camSetting.transitionTime, delegate {
+			this.InvokeRepeatingGPC(timeStart, camSetting.transitionTime, delegate {
 				float prog = time/camSetting.transitionTime;
 				// zoomFudge stretches progress around the midpoint; for example with zoomFudge
 				// 1.2, raw progress 0.25 becomes 0.2 and 0.9 becomes 0.98, and the clamp keeps the
@@ -699,7 +699,7 @@ public partial class ParkSceneScript : MonoBehaviour
 
 			// Finalize runs slightly after transitionTime (1.01 times) so the last repeating step
 			// has run before the camera is snapped to its final pose.
-			GPC_Class_Extenders.InvokeGPC(this, camSetting.transitionTime * 1.01f + timeStart, delegate(){
+			this.InvokeGPC(camSetting.transitionTime * 1.01f + timeStart, delegate(){
 				finalizeZoom();
 
 			});

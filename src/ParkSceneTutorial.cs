@@ -323,13 +323,13 @@ public partial class ParkSceneTutorial : MonoBehaviour {
                         PathNodesManager.Ref.RefreshDirectionalArrows();
 
                         //加速//
-                        GPC_Class_Extenders.SetActive(GPC_Class_Extenders.FindRecursive(TaskInProgressMenu.Ref, "ButtonSpeedUp"), true);
-                        GPC_Class_Extenders.SetActive(GPC_Class_Extenders.FindRecursive(TaskInProgressMenu.Ref, "ButtonCompleteNow"), true);
+                        TaskInProgressMenu.Ref.FindRecursive("ButtonSpeedUp").SetActive(true);
+                        TaskInProgressMenu.Ref.FindRecursive("ButtonCompleteNow").SetActive(true);
 
                         EnableAllUi(true);
                         mainControl.GameInput.backButtonEnabled = true;
 
-                        GPC_Class_Extenders.SetActive(RecipesActiveDisplay.Ref.Template, false);
+                        RecipesActiveDisplay.Ref.Template.SetActive(false);
                         
                         // The save comes last so that the completion flag set above is written
                         // together with the restored state.
@@ -338,7 +338,7 @@ public partial class ParkSceneTutorial : MonoBehaviour {
                     }));
                 // The lock-down applies only when at least one initial step found its Tutorial
                 // object. If none did, the interface keeps its normal state.
-                if (doingInitTut.Items.Any(entry => GPC_Class_Extenders.Bool(entry.Value))) {
+                if (doingInitTut.Items.Any(entry => entry.Value.Bool())) {
                     mainControl.SetCamState(MainControlScript.CamState.NoControl);
                     mainControl.CameraToDrag.transform.localPosition = new Vector3(464.3f, 23.2f, 506.9f);
 
@@ -368,8 +368,8 @@ public partial class ParkSceneTutorial : MonoBehaviour {
 
                     park.btn_Inbox.SetActive(false);
                     park.btn_Inbox.SetActive(false);
-                    GPC_Class_Extenders.SetActive(GPC_Class_Extenders.FindRecursive(TaskInProgressMenu.Ref, "ButtonSpeedUp"), false);
-                    GPC_Class_Extenders.SetActive(GPC_Class_Extenders.FindRecursive(TaskInProgressMenu.Ref, "ButtonCompleteNow"), false);
+                    TaskInProgressMenu.Ref.FindRecursive("ButtonSpeedUp").SetActive(false);
+                    TaskInProgressMenu.Ref.FindRecursive("ButtonCompleteNow").SetActive(false);
 
                     GameObject topBar = allUi.FirstOrDefault((entry) => entry.name == "TopBar");
                     foreach (var btn in topBar.GetComponentsInChildren<GpcBtn>(true)) {
@@ -634,7 +634,7 @@ public partial class ParkSceneTutorial : MonoBehaviour {
         // the dialog closes.
         yield return this.StartCoroutine(MenuScript.WaitForMenuOpenCallback(CharacterDialogMenu.Ref));
 
-        var skipBtn = GPC_Class_Extenders.FindRecursive(CharacterDialogMenu.Ref, "SkipDialogButton");
+        var skipBtn = CharacterDialogMenu.Ref.FindRecursive("SkipDialogButton");
         skipBtn.SetActive(false);
         Plugins.m.LogMetricGPC("FTUE", new string[] { 
             "Willie_Start_Conv", 
@@ -671,7 +671,7 @@ public partial class ParkSceneTutorial : MonoBehaviour {
 
         // Waits for the quest menu to open only when step 1 is active. Otherwise the menu is
         // closed straight away.
-        if (GPC_Class_Extenders.Bool(doingInitTut["1"])) {
+        if (doingInitTut["1"].Bool()) {
             yield return this.StartCoroutine(MenuScript.WaitForMenuOpenCallback(QuestMenu.Ref));
         }
 

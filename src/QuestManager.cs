@@ -153,7 +153,7 @@ public static class QuestManager{
 		// Whole intervals that have passed since the due time. nextTimeToUpdateRecurringQuestPool
 		// is set to now plus the frequency, so ts is negative until it is due. With a frequency of
 		// 30, 45 minutes past the due time gives floor(1.5) = 1 quest, and 75 minutes gives 2.
-		int quests = Mathf.FloorToInt((float)ts.TotalMinutes / OBMELIA_Class_Extenders.Float(ToolHelper.generalSettings["New Quest Added Frequency in Minutes"]));
+		int quests = Mathf.FloorToInt((float)ts.TotalMinutes / ToolHelper.generalSettings["New Quest Added Frequency in Minutes"].Float());
 		// A single quest is added at once. Two or more are spread over frames by the coroutine.
 		// Zero or negative does nothing.
 		if(quests == 1)								// add 1 quest if it's time
@@ -194,13 +194,13 @@ public static class QuestManager{
 
 		// The next due time is pushed forward before any early return below. A call that adds
 		// nothing still restarts the interval.
-		nextTimeToUpdateRecurringQuestPool = InternetChecker.dateTimeNow.AddMinutes( OBMELIA_Class_Extenders.Float(ToolHelper.generalSettings["New Quest Added Frequency in Minutes"]));
+		nextTimeToUpdateRecurringQuestPool = InternetChecker.dateTimeNow.AddMinutes( ToolHelper.generalSettings["New Quest Added Frequency in Minutes"].Float());
 		if(refreshAllQuests)
 			RefreshQuests(false);
 		// Counts only recurring quests, those with a "Recurring Quest Type", that are available or
 		// accepted. Story quests do not use up the "Max Quests Active" budget.
 		List<Quest> activeRecurringQuests = GetQuests(QuestState.available | QuestState.accepted, (entry) => !string.IsNullOrEmpty(entry.data["Recurring Quest Type"]));
-		if(activeRecurringQuests.Count >= OBMELIA_Class_Extenders.Int(ToolHelper.generalSettings["Max Quests Active"])){
+		if(activeRecurringQuests.Count >= ToolHelper.generalSettings["Max Quests Active"].Int()){
 			if(debug) Debug.Log(Time.realtimeSinceStartup + "\t[QuestManager.UpdateRecurringQuestPool] not going to add any quests, at limit");
 			return null;
 		}
@@ -227,7 +227,7 @@ public static class QuestManager{
 			// The per-type cap is read from the setting "Max Quest Type - " plus the type name.
 			// The count comes from the three-key table above, so a recurring type must be one of
 			// those three keys.
-			if(questTypesCount[entry["Recurring Quest Type"]] >= OBMELIA_Class_Extenders.Int(ToolHelper.generalSettings["Max Quest Type - "+entry["Recurring Quest Type"]]))
+			if(questTypesCount[entry["Recurring Quest Type"]] >= ToolHelper.generalSettings["Max Quest Type - "+entry["Recurring Quest Type"]].Int())
 				return false;
 
 			// A quest already active is never offered twice at the same time.
