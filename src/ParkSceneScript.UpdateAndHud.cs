@@ -516,7 +516,7 @@ public partial class ParkSceneScript : MonoBehaviour
 						MainControlScript.Instance.PlayerLevel,
 						"Source"
 						),
-						"3",
+						((int)MainControlScript.CurrencyTypes.HardCurrency).ToString(),
 					                     ((int)result.RewardAmount).ToString (),
 					                     MainControlScript.Instance.PlayerHardCurrency.ToString ());
 				}

@@ -54,10 +54,9 @@ public class Plugins : MonoBehaviour
 		PluginsManager.SendAnalyticsEvent(category, data, null, null, null);
 	}
 
-	// v1..v3: currency type, amount and the balance after it.
-	public void sendStoreRGA(string category, string data, string v1, string v2, string v3)
+	public void sendStoreRGA(string category, string data, string currencyType, string amount, string balance)
 	{
-		PluginsManager.SendAnalyticsEvent(category, data, v1, v2, v3);
+		PluginsManager.SendAnalyticsEvent(category, data, currencyType, amount, balance);
 	}
 
 	public void LogMetricGPC(string eventName, string[] parameters)
