@@ -101,8 +101,8 @@ public class FriendCollectionManager
         // Hours use TotalHours, so durations over a day stay in hours, e.g. 26h 5m 3s gives
         // "26h:05m:03s".
         string tHours = inTime.TotalHours < 10 ? "0" + Mathf.FloorToInt((float)inTime.TotalHours) : string.Empty + Mathf.FloorToInt((float)inTime.TotalHours);
-        string tMinutes = inTime.Minutes < 10 ? "0" + Mathf.FloorToInt((float)inTime.Minutes) : string.Empty + Mathf.FloorToInt((float)inTime.Minutes);
-        string tSeconds = inTime.Seconds < 10 ? "0" + Mathf.FloorToInt((float)inTime.Seconds) : string.Empty + Mathf.FloorToInt((float)inTime.Seconds);
+        string tMinutes = inTime.Minutes < 10 ? "0" + Mathf.FloorToInt(inTime.Minutes) : string.Empty + Mathf.FloorToInt(inTime.Minutes);
+        string tSeconds = inTime.Seconds < 10 ? "0" + Mathf.FloorToInt(inTime.Seconds) : string.Empty + Mathf.FloorToInt(inTime.Seconds);
         tText = tHours + "h:" + tMinutes + "m:" + tSeconds + "s";
         return tText;
     }
